@@ -14,7 +14,7 @@ using Android.Views;
 using Android.Widget;
 
 using KinoStats.Helpers;
-using static KinoStats.Helpers.RestGR;
+using KinoStats.Helpers.RestGR;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
@@ -406,7 +406,7 @@ namespace KinoStats
             instructions += DisplayFunctions.GetHtmlText(messages) + DisplayFunctions.GetHistoryHtmlDescription();
             HistoryTextView.SetText(HtmlCompat.FromHtml(instructions, HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
 
-            TextView myMsg = DisplayFunctions.GetHTMLTitle(new TextView(Activity), GetString(Resource.String.InstructionsTab), (int)Resources.GetDimension(Resource.Dimen.abc_dialog_title_divider_material), GravityFlags.Center, Android.Graphics.Color.White);
+            TextView myMsg = DisplayFunctions.GetHTMLTitle(new TextView(Activity), GetString(Resource.String.InstructionsTab), (int)Resources.GetDimension(Resource.Dimension.abc_dialog_title_divider_material), GravityFlags.Center, Android.Graphics.Color.White);
             
             AlertDialog.Builder builder = new AlertDialog.Builder(Activity, Resource.Style.MyAlertDialog);
             builder.SetCustomTitle(myMsg);            

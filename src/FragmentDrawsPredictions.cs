@@ -346,7 +346,7 @@ namespace KinoStats
                 throw;
             }
 
-            RestGR.RootObject rootObject = JsonConvert.DeserializeObject<RestGR.RootObject>(data);
+            Helpers.RestGR.RootObject rootObject = JsonConvert.DeserializeObject<Helpers.RestGR.RootObject>(data);
 
             // Only draws inside the chosen time window are kept before counting. The window bounds
             // are converted from draw numbers to times of day.

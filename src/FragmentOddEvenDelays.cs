@@ -18,9 +18,8 @@ using static Android.Views.View;
 using static KinoStats.Helpers.DatabaseFunctions;
 using static KinoStats.Helpers.DisplayFunctions;
 using static KinoStats.Helpers.DateFunctions;
-using static KinoStats.Helpers.EmailFunctions;
 using static KinoStats.Helpers.GetDrawsFunctions;
-using static KinoStats.Helpers.RestGR;
+using KinoStats.Helpers.RestGR;
 
 namespace KinoStats
 {
@@ -585,7 +584,7 @@ namespace KinoStats
         void PromptClearHistory()
         {
             AlertDialog.Builder alert = new AlertDialog.Builder(Activity, Resource.Style.AlertDialogStyle);
-            alert.SetTitle(Resource.String.title_export_results_to_email);
+            alert.SetTitle(Resource.String.ClearHistory);
             alert.SetIcon(Resource.Drawable.ic_warning_black_36dp);
             alert.SetMessage(Resource.String.text_cleanup_history);
             alert.SetNegativeButton(Resource.String.action_cancel, (s, e) => { });

@@ -326,7 +326,7 @@ namespace KinoStats
             {
                 url = GetDrawsFunctions.GetKinoUrl(KinoUrl, dates[LotteryFromSpinnerPosition], dates[LotteryFromSpinnerPosition], KinoParams);
                 var json = await GetDrawsFunctions.GetDraws(url, dates[LotteryFromSpinnerPosition]);
-                var getsjson = JsonConvert.DeserializeObject<RestGR.RootObject>(json);
+                var getsjson = JsonConvert.DeserializeObject<Helpers.RestGR.RootObject>(json);
                 int numDrawsOdd, numDrawsEven, numDrawsDraw, delayOdd, delayEven, delayDraw;
                 numDrawsOdd = 0;
                 numDrawsEven = 0;

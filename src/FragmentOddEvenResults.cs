@@ -663,12 +663,8 @@ namespace KinoStats
                 DayResults = GetString(Resource.String.NoWinningNumbers);
             }
 
-            // Removes the final character of the text, including when the text is the fallback
-            // message above.
-            if (DayResults.Length >= 1)
-            {
-                DayResults = DayResults.Remove(DayResults.Length - 1);
-            }
+            // Strips the trailing line break left after the last draw.
+            DayResults = DisplayFunctions.RemoveLastBreakLine(DayResults);
 
             return DayResults;
         }
@@ -692,7 +688,7 @@ namespace KinoStats
         {
             // Collapses the first double break left by the prepending in UpdateHistory before the
             // HTML is stored.
-            HistoryTextViewHTML = HistoryTextViewHTML.ReplaceFirst("<br><br>", "<br>");
+            HistoryTextViewHTML = DisplayFunctions.ReplaceFirst(HistoryTextViewHTML, "<br><br>", "<br>");
             FragmentOddEvenResults.OddEvenResultsHistory = HistoryTextViewHTML;
         }
         private void PromptClearHistory()

@@ -548,7 +548,7 @@ namespace KinoStats
                     button.Text = GetString(Resource.String.BillingPurchaseConfirmed);
                 }
                 // A pending purchase keeps the button enabled and shows the pending label.
-                if (purchaseState == PurchaseStateEnum.Pending)
+                if (purchaseState == PurchaseStateEnum.PurchasePending)
                 {
                     button.Enabled = true;
                     button.Text = GetString(Resource.String.BillingMessagePendingPurchase);

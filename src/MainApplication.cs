@@ -54,6 +54,18 @@ namespace KinoStats
         }
 
         public int FeaturesClickedInOneRun { get; set; }
+
+        public bool DailySearchesColumnsNumCount
+        {
+            get => Xamarin.Essentials.Preferences.Get(Settings.DailySearchesColumnsNumCountKey, Settings.DailySearchesColumnsNumCountDefault);
+            set => Xamarin.Essentials.Preferences.Set(Settings.DailySearchesColumnsNumCountKey, value);
+        }
+
+        public int HowManyPredictionNumbersPosition
+        {
+            get => Xamarin.Essentials.Preferences.Get(Settings.HowManyPredictionNumbersPositionKey, Settings.HowManyPredictionNumbersPositionDefault);
+            set => Xamarin.Essentials.Preferences.Set(Settings.HowManyPredictionNumbersPositionKey, value);
+        }
         public override void OnCreate()
         {
             base.OnCreate();

@@ -249,7 +249,7 @@ namespace KinoStats.Helpers
             var purchases = await billing.GetPurchasesAsync(ItemType.InAppPurchase).ConfigureAwait(false);
             foreach (var purchase in purchases)
             {
-                if (purchase.State == PurchaseState.Pending)
+                if (purchase.State == PurchaseState.PaymentPending)
                 {
                     PendingPurchasesFound = true;
                 }
