@@ -174,8 +174,8 @@ namespace Device
             if (root == null) yield break;
             yield return root;
             if (root is ViewGroup group)
-                for (int i = 0; i < group.ChildCount; i++)
-                    foreach (var v in All(group.GetChildAt(i))) yield return v;
+                foreach (var child in Children(group))
+                    foreach (var v in All(child)) yield return v;
         }
 
         static IEnumerable<View> Visible(View root)
@@ -185,15 +185,18 @@ namespace Device
             if (root is DrawerLayout drawer)
             {
                 // The drawer's menu is on screen only while it is open.
-                foreach (var child in ((ViewGroup)drawer).Children())
+                foreach (var child in Children(drawer))
                     if (!(child is NavigationView) || drawer.IsDrawerOpen(AndroidX.Core.View.GravityCompat.Start))
                         foreach (var v in Visible(child)) yield return v;
                 yield break;
             }
             if (root is ViewGroup group)
-                foreach (var child in group.Children())
+                foreach (var child in Children(group))
                     foreach (var v in Visible(child)) yield return v;
         }
+
+        static IEnumerable<View> Children(ViewGroup group) =>
+            Enumerable.Range(0, group.ChildCount).Select(group.GetChildAt).ToList();
 
         /// <summary>The screen as text: title, views, dialogs, snackbars, notifications, events.</summary>
         public string Screen() => UiThread.Run(() =>
