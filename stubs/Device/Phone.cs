@@ -54,7 +54,7 @@ namespace Device
         {
             string error = null;
             try { Act(line.Trim()); }
-            catch (DeviceException e) { error = e.Message; }
+            catch (Exception e) when (e is DeviceException || e is FormatException || e is IndexOutOfRangeException) { error = e.Message; }
             Wait();
             return (error != null ? "! " + error + "\n" : "") + Screen();
         }
@@ -190,7 +190,8 @@ namespace Device
                         foreach (var v in Visible(child)) yield return v;
                 yield break;
             }
-            if (root is ViewGroup group)
+            // A list or spinner is described with its rows.
+            if (root is ViewGroup group && !(root is AdapterView))
                 foreach (var child in Children(group))
                     foreach (var v in Visible(child)) yield return v;
         }
@@ -258,7 +259,8 @@ namespace Device
             var adapter = list.Adapter;
             for (int i = 0; adapter != null && i < adapter.Count; i++)
             {
-                var row = adapter.GetView(i, null, list);
+                // The rows the list laid out (their text may be set by a posted callback), else one drawn now.
+                var row = i < list.ChildCount ? list.GetChildAt(i) : adapter.GetView(i, null, list);
                 var text = All(row).OfType<TextView>().Select(t => t.Text).FirstOrDefault(t => !string.IsNullOrEmpty(t)) ?? adapter.GetItem(i)?.ToString();
                 sb.Append("\n      " + i + ". " + Indent(text).Replace("\n    ", "\n         "));
             }
