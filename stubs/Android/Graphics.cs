@@ -110,7 +110,7 @@ namespace Android.Text
     public class SpannableString : Java.Lang.Object, ISpannable
     {
         readonly string text;
-        internal readonly List<(Java.Lang.Object What, int Start, int End)> Spans = new();
+        public readonly List<(Java.Lang.Object What, int Start, int End)> Spans = new();
         public SpannableString(string text) { this.text = text ?? ""; }
         public SpannableString(ICharSequence text) : this(text?.ToString()) { }
         public int Length() => text.Length;

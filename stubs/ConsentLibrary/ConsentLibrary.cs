@@ -20,7 +20,13 @@ namespace ConsentLibrary
     public class ConsentInformation
     {
         static readonly ConsentInformation instance = new ConsentInformation();
-        public ConsentStatus ConsentStatus { get; internal set; }
+        // Kept on the phone (in its data folder), as the library keeps it in the app's preferences.
+        static string StatusFile => System.IO.Path.Combine(DeviceSettings.DataFolder, "consent_status");
+        public ConsentStatus ConsentStatus
+        {
+            get => System.IO.File.Exists(StatusFile) && Enum.TryParse(System.IO.File.ReadAllText(StatusFile), out ConsentStatus s) ? s : ConsentStatus.Unknown;
+            internal set => System.IO.File.WriteAllText(StatusFile, value.ToString());
+        }
 
         public static ConsentInformation GetInstance(Context context) => instance;
 

@@ -47,7 +47,14 @@ namespace Device
             return phone;
         }
 
-        public bool Wait() => UiThread.WaitIdle(WaitLimit);
+        public bool Wait()
+        {
+            bool idle = UiThread.WaitIdle(WaitLimit);
+            // A running service's poll is work the app started too: done once the draws service has had nothing to answer for a moment.
+            var end = DateTime.UtcNow + WaitLimit;
+            while (Host.Services.Count > 0 && !Server.QuietFor(TimeSpan.FromMilliseconds(300)) && DateTime.UtcNow < end) System.Threading.Thread.Sleep(10);
+            return idle;
+        }
 
         /// <summary>Runs one action line and returns the screen after it.</summary>
         public string Do(string line)
@@ -216,6 +223,7 @@ namespace Device
                 if (!string.IsNullOrEmpty(dialog.MessageText)) sb.AppendLine("  " + Indent(dialog.MessageText));
                 foreach (var view in Visible(dialog.ContentView)) Describe(sb, view, "  ");
                 if (dialog.Buttons.Any()) sb.AppendLine("  [" + string.Join("] [", dialog.Buttons.Select(b => b.Text)) + "]");
+                if (dialog.Icon != null) sb.AppendLine("  icon: " + dialog.Icon);
             }
             if (ConsentLibrary.ConsentForm.Showing != null) sb.AppendLine("-- consent form -- [personalized] [nonpersonalized]");
             foreach (var s in Android.Host.Screen.Snackbars.ToList())
@@ -244,13 +252,23 @@ namespace Device
                 ListView l => "(ListView) " + (l.Adapter?.Count ?? 0) + " rows" + Rows(l),
                 NumberPicker p => "(NumberPicker) " + (p.GetDisplayedValues() is string[] d && p.Value - p.MinValue < d.Length && p.Value >= p.MinValue ? d[p.Value - p.MinValue] : p.Value.ToString()),
                 CompoundButton c => "(" + c.GetType().Name + ") " + c.Text + (c.Checked ? " [on]" : " [off]"),
-                TextView t => "(" + t.GetType().Name + ") " + Indent(t.Text),
+                TextView t => "(" + t.GetType().Name + ") " + Indent(Shown(t)),
                 TabLayout t => "(TabLayout) " + string.Join(" | ", Enumerable.Range(0, t.TabCount).Select(i => (t.SelectedTabPosition == i ? "*" : "") + t.GetTabAt(i).Text)),
                 NavigationView n => "(NavigationView) " + string.Join(" | ", Enumerable.Range(0, n.Menu.Size()).Select(i => Host.IdName(n.Menu.GetItem(i).ItemId) + " " + n.Menu.GetItem(i).TitleFormatted)),
                 _ => id != null && !(view is ViewGroup) ? "(" + view.GetType().Name + ")" : null,
             };
             if (line == null || (id == null && view is TextView tv && string.IsNullOrEmpty(tv.Text))) return;
             sb.AppendLine(indent + (id != null ? id + " " : "") + line + (view.Enabled ? "" : " [disabled]"));
+        }
+
+        // The text as drawn: an image span shows its drawable in place of the characters it covers.
+        static string Shown(TextView t)
+        {
+            string text = t.Text;
+            if (t.TextFormatted is Android.Text.SpannableString s)
+                foreach (var span in s.Spans.Where(x => x.What is Android.Text.Style.ImageSpan).OrderByDescending(x => x.Start))
+                    text = text.Substring(0, span.Start) + "[" + ((Android.Text.Style.ImageSpan)span.What).Drawable?.Name + "]" + text.Substring(span.End);
+            return text;
         }
 
         static string Rows(ListView list)

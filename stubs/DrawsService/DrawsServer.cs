@@ -28,8 +28,14 @@ namespace DrawsService
         public int Port { get; }
         public string KinoUrl => $"http://127.0.0.1:{Port}{BasePath}";
         public Func<DateTime> Now { get; set; } = () => TimeZoneInfo.ConvertTime(DateTime.UtcNow, Athens);
+        // How long each answer takes to arrive, as on a slow network.
+        public TimeSpan Delay { get; set; } = TimeSpan.Zero;
         public List<string> Requests { get { lock (requests) return new List<string>(requests); } }
         public int RequestCount { get { lock (requests) return requests.Count; } }
+        int answering; long lastAnswer;
+        // True when no request is being answered and none was answered within the span.
+        public bool QuietFor(TimeSpan span) => System.Threading.Volatile.Read(ref answering) == 0
+            && DateTime.UtcNow.Ticks - System.Threading.Interlocked.Read(ref lastAnswer) >= span.Ticks;
 
         DrawsServer(int port)
         {
@@ -62,8 +68,11 @@ namespace DrawsService
                 HttpListenerContext ctx;
                 try { ctx = await listener.GetContextAsync().ConfigureAwait(false); }
                 catch (Exception) { return; } // stopped
+                System.Threading.Interlocked.Increment(ref answering);
+                if (Delay > TimeSpan.Zero) await Task.Delay(Delay).ConfigureAwait(false);
                 try { Answer(ctx); }
                 catch (Exception e) { Console.Error.WriteLine("DrawsServer: " + e); ctx.Response.Abort(); }
+                finally { lastAnswer = DateTime.UtcNow.Ticks; System.Threading.Interlocked.Decrement(ref answering); }
             }
         }
 

@@ -83,6 +83,7 @@ namespace Android.Gms.Ads.Interstitial
         public static void Load(Context context, string adUnitId, AdRequest request, InterstitialCallback callback) =>
             UiThread.Post(() =>
             {
+                Screen.Record("ad", DeviceSettings.Offline ? "interstitial failed to load: no network" : "interstitial loaded");
                 if (DeviceSettings.Offline) callback.OnAdFailedToLoad(new LoadAdError("no network"));
                 else callback.OnAdLoaded(new InterstitialAd());
             });

@@ -76,7 +76,8 @@ namespace Plugin.InAppBilling
             new InAppBillingProduct { ProductId = "purchase_odd_even_notification", Name = "Ειδοποιήσεις μονών/ζυγών", LocalizedPrice = "2,49 €" },
         };
         static readonly List<InAppBillingPurchase> purchases = new List<InAppBillingPurchase>();
-        static bool letNextPaymentThrough, failNextAcknowledge;
+        static PurchaseState? nextPayment;
+        static int failAcknowledgements;
 
         public static int Acknowledgements { get; private set; }
 
@@ -91,8 +92,16 @@ namespace Plugin.InAppBilling
             }
         }
 
-        public static void LetNextPaymentThrough() { lock (gate) letNextPaymentThrough = true; }
-        public static void FailNextAcknowledge() { lock (gate) failNextAcknowledge = true; }
+        // The next payment goes through, paid or (as a cash payment not yet made) pending.
+        public static void LetNextPaymentThrough(PurchaseState state = PurchaseState.Purchased) { lock (gate) nextPayment = state; }
+        // A pending payment that the buyer completes later.
+        public static void CompletePayment(string productId)
+        {
+            lock (gate)
+                foreach (var p in purchases.Where(p => p.ProductId == productId && p.State == PurchaseState.PaymentPending))
+                    p.State = PurchaseState.Purchased;
+        }
+        public static void FailNextAcknowledge(int times = 1) { lock (gate) failAcknowledgements = times; }
 
         public static IReadOnlyList<InAppBillingPurchase> Purchases { get { lock (gate) return purchases.Select(p => p.Copy()).ToList(); } }
 
@@ -101,7 +110,8 @@ namespace Plugin.InAppBilling
             lock (gate)
             {
                 purchases.Clear();
-                letNextPaymentThrough = failNextAcknowledge = false;
+                nextPayment = null;
+                failAcknowledgements = 0;
                 Acknowledgements = 0;
             }
         }
@@ -139,16 +149,16 @@ namespace Plugin.InAppBilling
                         throw new InAppBillingPurchaseException(PurchaseError.ItemUnavailable);
                     if (purchases.Any(p => p.ProductId == productId && p.State == PurchaseState.Purchased))
                         throw new InAppBillingPurchaseException(PurchaseError.AlreadyOwned);
-                    var paid = letNextPaymentThrough;
-                    letNextPaymentThrough = false;
-                    Screen.Record("store", "payment sheet for " + productId + (paid ? ": paid" : ": closed unpaid"));
-                    if (!paid)
+                    var paid = nextPayment;
+                    nextPayment = null;
+                    Screen.Record("store", "payment sheet for " + productId + (paid == PurchaseState.Purchased ? ": paid" : paid == PurchaseState.PaymentPending ? ": payment pending" : ": closed unpaid"));
+                    if (paid == null)
                         throw new InAppBillingPurchaseException(PurchaseError.UserCancelled);
-                    purchase = NewPurchase(productId, PurchaseState.Purchased);
+                    purchase = NewPurchase(productId, paid.Value);
                 }
                 if (verifyPurchase != null)
                 {
-                    var signedData = $"{{\"orderId\":\"{purchase.Id}\",\"productId\":\"{productId}\",\"purchaseState\":0,\"purchaseToken\":\"{purchase.PurchaseToken}\"}}";
+                    var signedData = $"{{\"orderId\":\"{purchase.Id}\",\"productId\":\"{productId}\",\"purchaseState\":{(purchase.State == PurchaseState.Purchased ? 0 : 4)},\"purchaseToken\":\"{purchase.PurchaseToken}\"}}";
                     var signature = Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(signedData)));
                     if (!await verifyPurchase.VerifyPurchase(signedData, signature, productId, purchase.Id).ConfigureAwait(false))
                         throw new InAppBillingPurchaseException(PurchaseError.GeneralError, "Purchase verification failed");
@@ -163,9 +173,9 @@ namespace Plugin.InAppBilling
                 lock (gate)
                 {
                     var purchase = purchases.FirstOrDefault(p => p.PurchaseToken == purchaseToken);
-                    if (failNextAcknowledge || purchase == null || purchase.State != PurchaseState.Purchased)
+                    if (failAcknowledgements > 0 || purchase == null || purchase.State != PurchaseState.Purchased)
                     {
-                        failNextAcknowledge = false;
+                        if (failAcknowledgements > 0) failAcknowledgements--;
                         return Task.FromResult(false);
                     }
                     purchase.IsAcknowledged = true;

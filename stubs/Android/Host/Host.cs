@@ -248,6 +248,9 @@ namespace Android.Host
             if (a != activity || a.IsDestroyed) return;
             if (!AtHome) { AtHome = true; a.PerformPause(); a.PerformStop(); }
             a.PerformDestroy();
+            // A snackbar lives in the activity's window: it goes with it.
+            lock (Screen.Snackbars) Screen.Snackbars.Clear();
+            Google.Android.Material.Snackbar.Snackbar.Reset();
         }
 
         public static void Quit() => UiThread.Run(() =>
