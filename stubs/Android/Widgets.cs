@@ -187,7 +187,34 @@ namespace Android.Widget
 
     public abstract class AdapterView : ViewGroup
     {
+        BaseAdapter adapter;
+        bool layoutPending;
         protected AdapterView(Context context) : base(context) { }
+
+        public BaseAdapter Adapter
+        {
+            get => adapter;
+            set
+            {
+                if (adapter != null) adapter.Changed -= RequestLayout;
+                adapter = value;
+                if (adapter != null) adapter.Changed += RequestLayout;
+                OnAdapterSet();
+                RequestLayout();
+            }
+        }
+
+        protected virtual void OnAdapterSet() { }
+
+        // Items are drawn from the adapter at the next layout pass, on the UI thread.
+        protected void RequestLayout()
+        {
+            if (layoutPending) return;
+            layoutPending = true;
+            UiThread.Post(() => { layoutPending = false; Layout(Adapter); });
+        }
+
+        protected abstract void Layout(BaseAdapter a);
 
         public class ItemSelectedEventArgs : EventArgs
         {
@@ -201,71 +228,39 @@ namespace Android.Widget
 
     public class ListView : AdapterView
     {
-        BaseAdapter adapter;
-        bool layoutPending;
         public ListView(Context context) : base(context) { }
 
-        public BaseAdapter Adapter
+        protected override void Layout(BaseAdapter a)
         {
-            get => adapter;
-            set
+            var old = ChildViews;
+            RemoveAllViews();
+            if (a == null) return;
+            for (int i = 0; i < a.Count; i++)
             {
-                if (adapter != null) adapter.Changed -= RequestLayout;
-                adapter = value;
-                if (adapter != null) adapter.Changed += RequestLayout;
-                RequestLayout();
+                var row = a.GetView(i, i < old.Count ? old[i] : null, this);
+                if (row != null && row.Parent == null) AddView(row);
             }
-        }
-
-        // Rows are drawn from the adapter at the next layout pass, on the UI thread.
-        void RequestLayout()
-        {
-            if (layoutPending) return;
-            layoutPending = true;
-            UiThread.Post(() =>
-            {
-                layoutPending = false;
-                var old = ChildViews;
-                RemoveAllViews();
-                var a = adapter;
-                if (a == null) return;
-                for (int i = 0; i < a.Count; i++)
-                {
-                    var row = a.GetView(i, i < old.Count ? old[i] : null, this);
-                    if (row != null && row.Parent == null) AddView(row);
-                }
-            });
         }
     }
 
     public class Spinner : AdapterView
     {
-        BaseAdapter adapter;
         int selected = -1, notified = -1;
-        bool layoutPending;
         public Spinner(Context context) : base(context) { }
 
-        public BaseAdapter Adapter
+        protected override void OnAdapterSet()
         {
-            get => adapter;
-            set
-            {
-                if (adapter != null) adapter.Changed -= RequestLayout;
-                adapter = value;
-                if (adapter != null) adapter.Changed += RequestLayout;
-                notified = -1;
-                selected = adapter != null && adapter.Count > 0 ? 0 : -1;
-                RequestLayout();
-            }
+            notified = -1;
+            selected = Adapter != null && Adapter.Count > 0 ? 0 : -1;
         }
 
         public int SelectedItemPosition => selected;
-        public Java.Lang.Object SelectedItem => selected >= 0 && adapter != null && selected < adapter.Count ? adapter.GetItem(selected) : null;
-        public int Count => adapter?.Count ?? 0;
+        public Java.Lang.Object SelectedItem => selected >= 0 && Adapter != null && selected < Adapter.Count ? Adapter.GetItem(selected) : null;
+        public int Count => Adapter?.Count ?? 0;
 
         public void SetSelection(int position)
         {
-            if (adapter == null || position < 0 || position >= adapter.Count) return;
+            if (Adapter == null || position < 0 || position >= Adapter.Count) return;
             selected = position;
             RequestLayout();
         }
@@ -273,26 +268,19 @@ namespace Android.Widget
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
         // At layout: draws the selected item and tells the listener when the selection changed since.
-        void RequestLayout()
+        protected override void Layout(BaseAdapter a)
         {
-            if (layoutPending) return;
-            layoutPending = true;
-            UiThread.Post(() =>
+            var old = ChildCount > 0 ? GetChildAt(0) : null;
+            RemoveAllViews();
+            if (a == null || a.Count == 0) { selected = -1; return; }
+            if (selected >= a.Count) selected = a.Count - 1;
+            var view = a.GetView(selected, old, this);
+            if (view != null && view.Parent == null) AddView(view);
+            if (selected != notified)
             {
-                layoutPending = false;
-                var old = ChildCount > 0 ? GetChildAt(0) : null;
-                RemoveAllViews();
-                var a = adapter;
-                if (a == null || a.Count == 0) { selected = -1; return; }
-                if (selected >= a.Count) selected = a.Count - 1;
-                var view = a.GetView(selected, old, this);
-                if (view != null && view.Parent == null) AddView(view);
-                if (selected != notified)
-                {
-                    notified = selected;
-                    ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, selected, a.GetItemId(selected)));
-                }
-            });
+                notified = selected;
+                ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, selected, a.GetItemId(selected)));
+            }
         }
     }
 

@@ -250,7 +250,7 @@ namespace Device
             {
                 Spinner s => "(Spinner) " + (s.SelectedItem?.ToString() ?? ""),
                 ListView l => "(ListView) " + (l.Adapter?.Count ?? 0) + " rows" + Rows(l),
-                NumberPicker p => "(NumberPicker) " + (p.GetDisplayedValues() is string[] d && p.Value - p.MinValue < d.Length && p.Value >= p.MinValue ? d[p.Value - p.MinValue] : p.Value.ToString()),
+                NumberPicker p => "(NumberPicker) " + p.DisplayedValue,
                 CompoundButton c => "(" + c.GetType().Name + ") " + c.Text + (c.Checked ? " [on]" : " [off]"),
                 TextView t => "(" + t.GetType().Name + ") " + Indent(Shown(t)),
                 TabLayout t => "(TabLayout) " + string.Join(" | ", Enumerable.Range(0, t.TabCount).Select(i => (t.SelectedTabPosition == i ? "*" : "") + t.GetTabAt(i).Text)),
