@@ -221,6 +221,7 @@ namespace Device
             {
                 sb.AppendLine("-- dialog: " + dialog.TitleText + " --");
                 if (!string.IsNullOrEmpty(dialog.MessageText)) sb.AppendLine("  " + Indent(dialog.MessageText));
+                if (dialog is DatePickerDialog picker) sb.AppendLine("  date: " + picker.DatePicker.DateTime.ToString("yyyy-MM-dd"));
                 foreach (var view in Visible(dialog.ContentView)) Describe(sb, view, "  ");
                 if (dialog.Buttons.Any()) sb.AppendLine("  [" + string.Join("] [", dialog.Buttons.Select(b => b.Text)) + "]");
                 if (dialog.Icon != null) sb.AppendLine("  icon: " + dialog.Icon);
