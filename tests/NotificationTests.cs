@@ -29,15 +29,28 @@ namespace KinoStats.Tests
         {
             Phone.Do("home");
             var context = Android.App.Application.Context;
+            var started = Hold();
             context.StartService(new Android.Content.Intent(context, typeof(LocalService)));
+            started.SetResult();
             return Until(Phone.Screen(), until);
         }
 
-        // The service polls on a thread of its own: read the screen until its notification shows.
+        // The service's start and its first poll both post the notification through one field of
+        // the service; as over a real network, the draws service answers once the start has posted.
+        System.Threading.Tasks.TaskCompletionSource Hold()
+        {
+            var started = new System.Threading.Tasks.TaskCompletionSource();
+            Phone.Server.Hold = started.Task;
+            return started;
+        }
+
+        // The service polls on a thread of its own: read the screen until its notification shows,
+        // then let that poll finish (the device's wait), so none of its posts lands after the next action.
         string Until(string screen, string expected)
         {
             for (var end = DateTime.UtcNow.AddSeconds(20); !screen.Contains(expected) && DateTime.UtcNow < end; System.Threading.Thread.Sleep(20))
                 screen += Phone.Screen();
+            Phone.Wait();
             return screen;
         }
 
@@ -49,6 +62,7 @@ namespace KinoStats.Tests
             Assert.Contains(OddEven + " (Spinner) 5 [disabled]", screen);
             Assert.Contains(Ties + " (Spinner) 10 [disabled]", screen);
             Assert.Contains("buttonEnableNotifications (Button) Ενεργοποίηση [disabled]", screen);
+            Assert.Matches($"^! {OddEven} is disabled\n(.|\n)*{OddEven} \\(Spinner\\) 5 \\[disabled\\]", Phone.Do($"choose {OddEven} 3"));
             Assert.StartsWith("! buttonEnableNotifications is disabled", Phone.Do(Enable));
             Assert.Contains("notifications_buy_button (Button) Αγορά από τις Ρυθμίσεις",
                 Phone.Do("tap fragment_odd_even_notifications_show_instructions_image_button"));
@@ -81,7 +95,9 @@ namespace KinoStats.Tests
 
             int served = Phone.Server.RequestCount;
             var now = DateTime.Now.TimeOfDay; // the phone's clock (Athens), as the page reads it
+            var started = Hold();
             screen = Phone.Do(Enable);
+            started.SetResult();
             if (now <= new TimeSpan(9, 0, 0) || now >= new TimeSpan(23, 55, 0))
             {
                 Assert.Contains("snackbar: Οι ειδοποιήσεις ενεργοποιούνται μόνο από τις 09:00 έως τις 23:55.", screen);

@@ -74,9 +74,9 @@ namespace Device
             switch (verb)
             {
                 case "tap": UiThread.Run(() => Tap(rest)); break;
-                case "type": { var (id, text) = Split(rest); UiThread.Run(() => View<EditText>(id).Text = text); break; }
-                case "choose": { var (id, item) = Split(rest); UiThread.Run(() => Choose(View<Spinner>(id), item)); break; }
-                case "toggle": UiThread.Run(() => { var b = View<CompoundButton>(rest); if (!b.Enabled) throw new DeviceException(rest + " is disabled"); b.PerformClick(); }); break;
+                case "type": { var (id, text) = Split(rest); UiThread.Run(() => Enabled(View<EditText>(id), id).Text = text); break; }
+                case "choose": { var (id, item) = Split(rest); UiThread.Run(() => Choose(Enabled(View<Spinner>(id), id), item)); break; }
+                case "toggle": UiThread.Run(() => Enabled(View<CompoundButton>(rest), rest).PerformClick()); break;
                 case "drawer": UiThread.Run(() => Drawer(rest)); break;
                 case "menu": UiThread.Run(() => Find<DrawerLayout>(Activity.Window.DecorView).First().OpenDrawer(AndroidX.Core.View.GravityCompat.Start)); break;
                 case "tab": UiThread.Run(() => ChooseTab(rest)); break;
@@ -111,6 +111,10 @@ namespace Device
             return view as T ?? throw new DeviceException(idName + (view == null ? " is not on the screen" : " is not a " + typeof(T).Name));
         }
 
+        // A phone takes no input on a disabled view.
+        static T Enabled<T>(T view, string idName) where T : View =>
+            view.Enabled ? view : throw new DeviceException(idName + " is disabled");
+
         static void Tap(string target)
         {
             var dialog = Host.Dialogs.LastOrDefault();
@@ -118,9 +122,7 @@ namespace Device
             if (button != null) { button.Click(); return; }
             var snackbar = Android.Host.Screen.Snackbars.LastOrDefault(s => s.ActionText == target);
             if (dialog == null && snackbar != null) { snackbar.PerformAction(); return; }
-            var view = View<View>(target);
-            if (!view.Enabled) throw new DeviceException(target + " is disabled");
-            view.PerformClick();
+            Enabled(View<View>(target), target).PerformClick();
         }
 
         static void Choose(Spinner spinner, string item)

@@ -30,6 +30,8 @@ namespace DrawsService
         public Func<DateTime> Now { get; set; } = () => TimeZoneInfo.ConvertTime(DateTime.UtcNow, Athens);
         // How long each answer takes to arrive, as on a slow network.
         public TimeSpan Delay { get; set; } = TimeSpan.Zero;
+        // Answers wait until this task ends, as on a network that is slow for as long as a test needs.
+        public Task Hold { get; set; } = Task.CompletedTask;
         public List<string> Requests { get { lock (requests) return new List<string>(requests); } }
         public int RequestCount { get { lock (requests) return requests.Count; } }
         int answering; long lastAnswer;
@@ -68,6 +70,7 @@ namespace DrawsService
                 HttpListenerContext ctx;
                 try { ctx = await listener.GetContextAsync().ConfigureAwait(false); }
                 catch (Exception) { return; } // stopped
+                await Hold.ConfigureAwait(false);
                 System.Threading.Interlocked.Increment(ref answering);
                 if (Delay > TimeSpan.Zero) await Task.Delay(Delay).ConfigureAwait(false);
                 try { Answer(ctx); }
