@@ -174,8 +174,6 @@ namespace AndroidX.ViewPager.Widget
             }
         }
 
-        public int CurrentItem { get => current; set => SetCurrentItem(value, false); }
-
         public void SetCurrentItem(int item, bool smoothScroll)
         {
             if (adapter == null || adapter.Count <= 0) return;
@@ -254,8 +252,7 @@ namespace AndroidX.AppCompat.App
     public class ActionBar : Java.Lang.Object
     {
         internal Toolbar Toolbar;
-        public bool DisplayHomeAsUp { get; private set; }
-        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => DisplayHomeAsUp = showHomeAsUp;
+        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { }
         public string Title { get => Toolbar?.Title; set { if (Toolbar != null) Toolbar.Title = value; } }
     }
 

@@ -168,33 +168,17 @@ namespace Android.App
             SetButton((int)DialogButtonType.Negative, "Ακύρωση", null);
         }
 
-        public DatePickerDialog(Context context, EventHandler<DateSetEventArgs> callBack, int year, int month, int dayOfMonth) : this(context, (IOnDateSetListener)null, year, month, dayOfMonth)
-        {
-            DateSet += callBack;
-        }
-
         public DatePicker DatePicker { get; }
         public void UpdateDate(int year, int month, int dayOfMonth) => DatePicker.UpdateDate(year, month, dayOfMonth);
-        public event EventHandler<DateSetEventArgs> DateSet;
 
         internal override void Clicked(int which)
         {
             if (which != (int)DialogButtonType.Positive) return;
             var p = DatePicker;
             listener?.OnDateSet(p, p.Year, p.Month, p.DayOfMonth);
-            DateSet?.Invoke(this, new DateSetEventArgs(p.Year, p.Month, p.DayOfMonth));
         }
 
         public interface IOnDateSetListener { void OnDateSet(DatePicker view, int year, int month, int dayOfMonth); }
-
-        public class DateSetEventArgs : EventArgs
-        {
-            public DateSetEventArgs(int year, int month, int dayOfMonth) { Year = year; Month = month; DayOfMonth = dayOfMonth; }
-            public int Year { get; }
-            public int Month { get; }
-            public int DayOfMonth { get; }
-            public DateTime Date => new DateTime(Year, Month + 1, DayOfMonth);
-        }
     }
 
     public class TimePickerDialog : AlertDialog

@@ -15,14 +15,9 @@ namespace Android.Graphics
     {
         readonly uint argb;
         public Color(int argb) { this.argb = unchecked((uint)argb); }
-        public byte A => (byte)(argb >> 24);
-        public byte R => (byte)(argb >> 16);
-        public byte G => (byte)(argb >> 8);
-        public byte B => (byte)argb;
         public int ToArgb() => unchecked((int)argb);
         public static implicit operator int(Color c) => c.ToArgb();
         public static Color White => new(unchecked((int)0xFFFFFFFF));
-        public static Color Black => new(unchecked((int)0xFF000000));
         public static Color Red => new(unchecked((int)0xFFFF0000));
         public static Color LightBlue => new(unchecked((int)0xFFADD8E6));
         public override string ToString() => "#" + argb.ToString("X8");

@@ -48,7 +48,6 @@ namespace Google.Android.Material.Tabs
             internal Tab(TabLayout parent) { this.parent = parent; }
             public string Text { get; private set; }
             public int Position => parent.tabs.IndexOf(this);
-            public bool IsSelected => parent.selected == this;
             public Tab SetText(string text) { Text = text; return this; }
             public Tab SetText(int resId) => SetText(parent.Context.GetString(resId));
             public void Select() => UiThread.Run(() => parent.SelectTab(this));
@@ -83,7 +82,6 @@ namespace Google.Android.Material.Navigation
         public IMenu Menu { get; }
 
         public void SetNavigationItemSelectedListener(IOnNavigationItemSelectedListener listener) => this.listener = listener;
-        public void SetCheckedItem(int id) => Menu.FindItem(id)?.SetChecked(true);
 
         // A tap on an item of the drawer's menu.
         public bool SelectItem(IMenuItem item) => Menu.PerformIdentifierAction(item.ItemId, 0);
@@ -110,7 +108,6 @@ namespace Google.Android.Material.Snackbar
 
         Snackbar(View parent, string text, int duration)
         {
-            Duration = duration;
             var layout = new LinearLayout(parent.Context);
             textView = new TextView(parent.Context) { Id = Google.Android.Material.Resource.Id.snackbar_text, Text = text };
             actionView = new Button(parent.Context) { Id = Google.Android.Material.Resource.Id.snackbar_action, Visibility = ViewStates.Gone };
@@ -125,10 +122,8 @@ namespace Google.Android.Material.Snackbar
         public static Snackbar Make(View view, int resId, int duration) => Make(view, view?.Context.GetString(resId), duration);
 
         public View View { get; }
-        public int Duration { get; }
         public string Text => textView.Text;
         public string ActionText => action == null ? null : actionView.Text;
-        public bool IsShown => showing == this;
 
         public Snackbar SetAction(string text, Action<View> listener)
         {

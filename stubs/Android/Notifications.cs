@@ -23,13 +23,11 @@ namespace Android.App
         public NotificationVisibility LockscreenVisibility { get; set; }
         public Android.Net.Uri Sound { get; private set; } = Android.Media.RingtoneManager.GetDefaultUri(Android.Media.RingtoneType.Notification);
         public bool ShouldVibrate { get; private set; }
-        public bool ShouldShowLights { get; private set; }
-        public bool CanBypassDnd { get; private set; }
-        public void EnableLights(bool lights) => ShouldShowLights = lights;
+        public void EnableLights(bool lights) { }
         public void EnableVibration(bool vibration) => ShouldVibrate = vibration;
         public void SetVibrationPattern(long[] pattern) => ShouldVibrate = pattern != null && pattern.Length > 0;
         public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) => Sound = sound;
-        public void SetBypassDnd(bool bypassDnd) => CanBypassDnd = bypassDnd;
+        public void SetBypassDnd(bool bypassDnd) { }
     }
 
     public class Notification : Java.Lang.Object
@@ -68,7 +66,6 @@ namespace Android.App
         }
 
         public void Cancel(int id) { lock (Screen.Notifications) Screen.Notifications.Remove(id); }
-        public void CancelAll() { lock (Screen.Notifications) Screen.Notifications.Clear(); }
     }
 }
 

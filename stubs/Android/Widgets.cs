@@ -35,10 +35,7 @@ namespace Android.Widget
 
         public virtual void SetText(ICharSequence value, BufferType type)
         {
-            var before = text.ToString();
             text = value ?? new Java.Lang.String("");
-            var after = text.ToString();
-            if (before != after) TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs(value, 0, before.Length, after.Length));
         }
 
         public void SetText(string value) => Text = value;
@@ -48,8 +45,6 @@ namespace Android.Widget
         public GravityFlags Gravity { get; set; }
         public void SetMaxLines(int maxLines) { }
         public void SetTextColor(Color color) { }
-
-        public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
 
         internal override void Inflated(Func<string, string> attribute)
         {
@@ -104,13 +99,11 @@ namespace Android.Widget
     public class CheckBox : CompoundButton { public CheckBox(Context context) : base(context) { } }
     public class Switch : CompoundButton { public Switch(Context context) : base(context) { } }
 
-    // Shows TextOn while checked and TextOff otherwise; Android's defaults are ON and OFF.
+    // Shows its textOn while checked and its textOff otherwise; Android's defaults are ON and OFF.
     public class ToggleButton : CompoundButton
     {
         string textOn = "ON", textOff = "OFF";
         public ToggleButton(Context context) : base(context) { Text = textOff; }
-        public string TextOn { get => textOn; set { textOn = value; CheckedChanged(); } }
-        public string TextOff { get => textOff; set { textOff = value; CheckedChanged(); } }
         internal override void CheckedChanged() => Text = Checked ? textOn : textOff;
 
         internal override void Inflated(Func<string, string> attribute)
@@ -150,7 +143,6 @@ namespace Android.Widget
         public abstract Java.Lang.Object GetItem(int position);
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
-        public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
         public void NotifyDataSetChanged() => Changed?.Invoke();
     }
 
@@ -164,16 +156,14 @@ namespace Android.Widget
         readonly Context context;
         readonly int resource;
         readonly IList items;
-        int dropDownResource;
 
-        public ArrayAdapter(Context context, int resource, IList objects) { this.context = context; this.resource = dropDownResource = resource; items = objects; }
+        public ArrayAdapter(Context context, int resource, IList objects) { this.context = context; this.resource = resource; items = objects; }
 
         public override int Count => items.Count;
         public override Java.Lang.Object GetItem(int position) => items[position] as Java.Lang.Object ?? items[position]?.ToString();
         public override long GetItemId(int position) => position;
-        public void SetDropDownViewResource(int resource) => dropDownResource = resource;
+        public void SetDropDownViewResource(int resource) { }
         public override View GetView(int position, View convertView, ViewGroup parent) => Bind(resource, position, convertView, parent);
-        public override View GetDropDownView(int position, View convertView, ViewGroup parent) => Bind(dropDownResource, position, convertView, parent);
 
         View Bind(int layout, int position, View convertView, ViewGroup parent)
         {
@@ -254,7 +244,6 @@ namespace Android.Widget
             selected = Adapter != null && Adapter.Count > 0 ? 0 : -1;
         }
 
-        public int SelectedItemPosition => selected;
         public Java.Lang.Object SelectedItem => selected >= 0 && Adapter != null && selected < Adapter.Count ? Adapter.GetItem(selected) : null;
         public int Count => Adapter?.Count ?? 0;
 
@@ -298,24 +287,6 @@ namespace Android.Widget
 
         // The text shown for the current value.
         public string DisplayedValue => displayed != null && value - min < displayed.Length ? displayed[value - min] : value.ToString();
-
-        public event EventHandler<ValueChangeEventArgs> ValueChanged;
-
-        // As the user turns the wheel: the value changes and the listener hears of it.
-        public void Pick(int newValue)
-        {
-            int old = value;
-            Value = newValue;
-            if (old != value) ValueChanged?.Invoke(this, new ValueChangeEventArgs(this, old, value));
-        }
-
-        public class ValueChangeEventArgs : EventArgs
-        {
-            public ValueChangeEventArgs(NumberPicker picker, int oldVal, int newVal) { Picker = picker; OldVal = oldVal; NewVal = newVal; }
-            public NumberPicker Picker { get; }
-            public int OldVal { get; }
-            public int NewVal { get; }
-        }
     }
 
     // Month is 0-based, as on Android.
@@ -342,18 +313,6 @@ namespace Android.Widget
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
         public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context.GetString(resId));
         public void Show() => Screen.Record("toast", text);
-    }
-}
-
-namespace Android.Text
-{
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(ICharSequence text, int start, int before, int after) { Text = text; Start = start; BeforeCount = before; AfterCount = after; }
-        public ICharSequence Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
     }
 }
 

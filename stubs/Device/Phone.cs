@@ -26,14 +26,14 @@ namespace Device
         Phone(DrawsService.DrawsServer server) { Server = server; }
 
         /// <summary>
-        /// Starts the draws service (unless one is given), points the app at it with a resource
-        /// overlay, sets the phone's settings and boots the app.
+        /// Starts the draws service, points the app at it with a resource overlay, sets the
+        /// phone's settings (time zone Europe/Athens) and boots the app.
         /// </summary>
-        public static Phone Boot(string dataFolder, DrawsService.DrawsServer server = null, bool hasEmailApp = true, string timeZone = "Europe/Athens")
+        public static Phone Boot(string dataFolder, bool hasEmailApp = true)
         {
-            Environment.SetEnvironmentVariable("TZ", timeZone);
+            Environment.SetEnvironmentVariable("TZ", "Europe/Athens");
             TimeZoneInfo.ClearCachedData();
-            server ??= DrawsService.DrawsServer.Start();
+            var server = DrawsService.DrawsServer.Start();
             Directory.CreateDirectory(dataFolder);
             string overlay = Path.Combine(dataFolder, "overlay.xml");
             server.WriteOverlay(overlay);

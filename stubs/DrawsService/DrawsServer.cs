@@ -47,15 +47,13 @@ namespace DrawsService
             Task.Run(Serve);
         }
 
-        public static DrawsServer Start(int port = 0)
+        // On a free port of 127.0.0.1.
+        public static DrawsServer Start()
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
             return new DrawsServer(port);
         }
 

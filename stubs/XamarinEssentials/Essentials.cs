@@ -33,8 +33,6 @@ namespace Xamarin.Essentials
             return values;
         }
 
-        public static void Reload() { lock (gate) values = null; }
-
         // A value stored as another type reads as the default.
         static T Get<T>(string key, T defaultValue)
         {
