@@ -169,12 +169,13 @@ namespace KinoStats
         }
 
         /// <summary>
-        /// The newest result goes at index 0, so the list shows the latest first. A new adapter is
-        /// set on the UI thread because this is called from the worker thread.
+        /// The newest result goes at index 0, so the list shows the latest first. This is called
+        /// from the worker thread, so it builds a new list and leaves the one the adapter shows
+        /// unchanged; the new adapter is set on the UI thread.
         /// </summary>
         private void UpdateHistoryList(string result)
         {
-            HistoryList.Insert(0, result);
+            HistoryList = HistoryList.Prepend(result).ToList();
             Activity.RunOnUiThread(new Action(() =>
             {
                 HistoryListViewAdapter = new HistoryListViewAdapter(Activity, HistoryList);

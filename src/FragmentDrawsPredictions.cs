@@ -261,8 +261,9 @@ namespace KinoStats
 
         private void UpdateHistoryList(string result)
         {
-            // Newest entry goes on top, matching the order the history is saved and shown in.
-            HistoryList.Insert(0, result);
+            // Newest entry goes on top, matching the order the history is saved and shown in. A new
+            // list is built, so the one the adapter shows does not change off the UI thread.
+            HistoryList = HistoryList.Prepend(result).ToList();
             Activity.RunOnUiThread(() =>
             {
                 // A new adapter is bound on the UI thread because the list can change from the

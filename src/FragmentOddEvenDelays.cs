@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json;
 using AndroidX.Fragment.App;
@@ -157,12 +158,12 @@ namespace KinoStats
         }
 
         /// <summary>
-        /// The newest result goes first. The adapter is rebuilt on the UI thread because this is
-        /// called from the background search task.
+        /// The newest result goes first. This is called from the background search task, so a new
+        /// list is built and the adapter is rebuilt on the UI thread.
         /// </summary>
         void UpdateHistoryList(String result)
         {
-            HistoryList.Insert(0, result);
+            HistoryList = HistoryList.Prepend(result).ToList();
             Activity.RunOnUiThread(() =>
             {
                 HistoryListViewAdapter = new HistoryListViewAdapter(Activity, HistoryList);
@@ -211,9 +212,10 @@ namespace KinoStats
                         string SearchResult = BoldText(GetString(Resource.String.delays_for)) + ConvertDateRangeToGreekString(ApplicationState.DateFrom, ApplicationState.DateFrom, GetString(Resource.String.date_format_quality)) + NextLine() + TempResult;
 
                         // Clearing here, before the insert, leaves the new result as the only
-                        // history entry when the delete switch is on.
+                        // history entry when the delete switch is on; the list the adapter shows
+                        // is left as it is.
                         if (IsDeleteHistoryChecked)
-                            HistoryList.Clear();
+                            HistoryList = new List<string>();
 
                         UpdateHistoryList(SearchResult);
                         SaveHistoryList(HistoryList, "OddEvenDelaysHistoryListView");

@@ -264,9 +264,9 @@ namespace KinoStats
 
         private void UpdateHistoryList(string result)
         {
-            // The newest result goes to the top. The list is changed on the calling thread, while
-            // the rebind is posted to the UI thread.
-            HistoryList.Insert(0, result);
+            // The newest result goes to the top. The calling thread builds a new list, so the one
+            // the adapter shows never changes under it, and the rebind is posted to the UI thread.
+            HistoryList = HistoryList.Prepend(result).ToList();
 
             Activity.RunOnUiThread(() => {
                 // The adapter wraps the list by reference, so a new adapter is built on the
@@ -314,10 +314,11 @@ namespace KinoStats
                         string resultsMessage = DisplayFunctions.BoldText(GetString(Resource.String.Results)) + DateFunctions.ConvertDateRangeToGreekString(ApplicationState.DateFrom, ApplicationState.DateFrom, GetString(Resource.String.To)) + DisplayFunctions.NextLine() + dayResults;
 
                         // Clearing happens before the insert below, so when the switch is on, the
-                        // new result is the only entry left.
+                        // new result is the only entry left. A new empty list is taken, so the
+                        // list the adapter shows is not emptied from this thread.
                         if (isDeleteHistoryChecked)
                         {
-                            HistoryList.Clear();
+                            HistoryList = new List<string>();
                         }
 
                         UpdateHistoryList(resultsMessage);
