@@ -816,12 +816,12 @@ namespace KinoStats
         /// example, at counter 12 it becomes 13 with threshold 24, and the next prompt comes at 24
         /// with threshold 48. "Rate app" or "No thanks" stops the prompt for good.
         /// </summary>
-        private void ShowReviewAppDialog()
+        private async void ShowReviewAppDialog()
         {
             var reviewClicked = Xamarin.Essentials.Preferences.Get("ReviewClickedOrIgnored", false);
             if (!reviewClicked)
             {
-                Task.Delay(1000);
+                await Task.Delay(1000);
                 int ReviewHolderHasBeenLoadedTimes = Xamarin.Essentials.Preferences.Get("ReviewHolderHasBeenLoadedTimes", 0);
                 var ReviewShowAfterTimes = Xamarin.Essentials.Preferences.Get("ReviewShowAfterTimes", 12); //12 times
                 var builder = new AlertDialog.Builder(this, Resource.Style.MyAlertDialogTheme);
@@ -991,10 +991,10 @@ namespace KinoStats
             {
                 intent.AddFlags(ActivityFlags.ClearWhenTaskReset);
             }
-            intent.SetFlags(ActivityFlags.ClearTop);
+            intent.AddFlags(ActivityFlags.ClearTop);
             // NewTask is required because this intent is started from Application.Context rather
             // than from an activity.
-            intent.SetFlags(ActivityFlags.NewTask);
+            intent.AddFlags(ActivityFlags.NewTask);
             return intent;
         }
 
@@ -1006,7 +1006,8 @@ namespace KinoStats
         {
             if (PurchaseFunctions.PendingPurchasesRequested())
             {
-                var pendingPurchases = await PurchaseFunctions.GetPendingPurchases().ConfigureAwait(false);
+                // Awaited on the UI thread, so the snackbar below is built there.
+                var pendingPurchases = await PurchaseFunctions.GetPendingPurchases();
                 if (pendingPurchases)
                 {
                     DisplaySnackBarMessage(this.BaseContext.GetString(Resource.String.AppHasPaymentPendingConfirmationMessage), 0);
