@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using KinoStats.Helpers;
 using KinoStats.Helpers.RestGR;
@@ -45,6 +46,8 @@ namespace KinoStats.Tests
             var a = new DateTime(2024, 2, 27);
             var b = new DateTime(2024, 3, 1);
             Assert.Equal(new List<string> { "2024-02-27", "2024-02-28", "2024-02-29", "2024-03-01" }, DateFunctions.GetSelectedDates(b, a));
+            // A start picked with a later time of day than the end still reaches the end's day.
+            Assert.Equal(new List<string> { "2024-02-29", "2024-03-01" }, DateFunctions.GetSelectedDates(new DateTime(2024, 2, 29, 14, 0, 0), b));
             Assert.True(DateFunctions.IsDateRange(a, b));
             Assert.False(DateFunctions.IsDateRange(a, a.AddHours(5)));
             Assert.Equal("27-02-2024 έως 01-03-2024", DateFunctions.ConvertDateRangeToGreekString(b, a, " έως "));
@@ -59,6 +62,14 @@ namespace KinoStats.Tests
             Assert.Equal(new List<int> { 3, 7 }, ConversionFunctions.ConvertStringListToIntList("3,x,7"));
             Assert.Empty(ConversionFunctions.ConvertStringListToIntList(null));
             Assert.Equal(new List<double> { 2, 1 }, ConversionFunctions.ConvertListStringNumberToListDouble(new List<string> { "2", "abc" }));
+            // On a Greek phone the comma is the decimal point; a period one falls back to 1.
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("el-GR");
+                Assert.Equal(new List<double> { 2.5, 1 }, ConversionFunctions.ConvertListStringNumberToListDouble(new List<string> { "2,5", "1.5" }));
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
             Assert.Equal(new List<string> { "5", "1", "1" }, ConversionFunctions.CreateMoneyPerDrawList(new List<string> { "5" }, 3));
             Assert.Equal(new List<string> { "5" }, ConversionFunctions.CreateMoneyPerDrawList(new List<string> { "5", "6" }, 1));
         }

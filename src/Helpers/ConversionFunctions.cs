@@ -87,9 +87,9 @@ namespace KinoStats.Helpers
             foreach (string stringNumber in stringNumberList)
             {
                 double number;
-                // Parses with the current culture, so a decimal separator that does not match the
-                // device locale makes the entry fall back to 1.
-                if (double.TryParse(stringNumber, out number))
+                // Parses with the current culture and no group separators, so a decimal separator
+                // that does not match the device locale makes the entry fall back to 1.
+                if (double.TryParse(stringNumber, NumberStyles.Float, CultureInfo.CurrentCulture, out number))
                 {
                     numbers.Add(number);
                 }

@@ -38,8 +38,8 @@ namespace KinoStats.Helpers
             return dateList;
         }
         /// <summary>
-        /// Both ends are included and the order of the arguments does not matter; the times of day
-        /// of dateFrom stay, so a later time on dateTo's day can cut off the last date.
+        /// Both ends are included and the order of the arguments does not matter; the days are
+        /// counted from the start of dateFrom's day, so its time of day cuts off no date.
         /// </summary>
         public static List<string> GetSelectedDates(DateTime dateFrom, DateTime dateTo)
         {
@@ -48,7 +48,7 @@ namespace KinoStats.Helpers
             {
                 SwapValues(ref dateFrom, ref dateTo);
             }
-            for(DateTime date = dateFrom; date <= dateTo; date = date.AddDays(1))
+            for(DateTime date = dateFrom.Date; date <= dateTo; date = date.AddDays(1))
             {
                 selectedDates.Add(date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
             }

@@ -16,7 +16,8 @@ namespace KinoStats.Helpers
         #region Http request client
         private static HttpClient GlobalHTTPClient()
         {
-            // A new client and handler are made on every call and never disposed by this code.
+            // A new client and handler are made on every call; the caller disposes the client,
+            // which disposes its handler.
             return new HttpClient(new HttpClientHandler());
         }
         #endregion
@@ -75,7 +76,7 @@ namespace KinoStats.Helpers
         private static async Task<string> DownloadResults(Uri url, string date, Dictionary<string, string> StoredDates, string contents)
         {
             // Setup HttpClient object
-            HttpClient client = GlobalHTTPClient();
+            using HttpClient client = GlobalHTTPClient();
 
             // Transform JSON Url data to RootObject class.
             contents = await client.GetStringAsync(url).ConfigureAwait(false);
