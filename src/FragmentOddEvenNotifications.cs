@@ -358,7 +358,8 @@ namespace KinoStats
 
 
                 // The buckets are indexed by delay, so delays from 0 to 70 have a slot. Any
-                // exception in the try block ends the method with no message.
+                // exception in the try block is reported and ends the method with the error
+                // message.
                 for (fall = 0; fall < 71; fall++)
                 {
                     odddraws.Add(0);
@@ -586,10 +587,14 @@ namespace KinoStats
                 {
                     HistoryTextView.Text = TextResult + "\n" + HistoryTextView.Text;
                 }
+                // The shown text, its lines as breaks, is what SaveHistory stores.
+                HistoryTextViewHTML = HistoryTextView.Text.Replace("\n", DisplayFunctions.NextLine());
                 SaveHistory();
             }
-            catch
+            catch (Exception ex)
             {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                ((MainActivity)Activity).ShownableToGetDrawsErrorSnackbarMessage();
             }
 
         }

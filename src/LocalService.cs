@@ -80,13 +80,13 @@ namespace KinoStats
             }
         }
 
-        // -1 means no saved selection. Because OnCreate copies this value, the field's initial 10
-        // is replaced.
+        // Without a saved selection this is 10, the field's initial value, which OnCreate
+        // replaces with this one.
         public static int RepeatsSpinnerSelection
         {
             get
             {
-                return Preferences.Get("RepeatsSpinnerSelection", -1);
+                return Preferences.Get("RepeatsSpinnerSelection", 10);
             }
             set
             {
@@ -726,7 +726,7 @@ namespace KinoStats
 
                     // The window covers at most the last 24 slots, timeEnd-23 to timeEnd. When
                     // fewer than 24 slots have passed, it starts at slot 0.
-                    if ((total - 23) < 0)
+                    if ((total - 24) < 0)
                     {
                         timeStart = 0;
                     }
@@ -827,12 +827,19 @@ namespace KinoStats
 
         async Task UpdateNotification(CancellationToken token)
         {
-            while (!token.IsCancellationRequested)
+            try
             {
-                await GetStatisticResults(token).ConfigureAwait(false);
-                // The 30-second poll is shorter than the 5-minute draw interval. The minute check
-                // in GetStatisticResults decides when a fetch actually happens.
-                await Task.Delay(30000, token).ConfigureAwait(false);
+                while (!token.IsCancellationRequested)
+                {
+                    await GetStatisticResults(token).ConfigureAwait(false);
+                    // The 30-second poll is shorter than the 5-minute draw interval. The minute
+                    // check in GetStatisticResults decides when a fetch actually happens.
+                    await Task.Delay(30000, token).ConfigureAwait(false);
+                }
+            }
+            catch (TaskCanceledException ex)
+            {
+                Console.WriteLine("ex thrown with message: " + ex.Message);
             }
         }
 
