@@ -799,8 +799,8 @@ namespace KinoStats
                     }
                     else
                     {
-                        // More high than low: only a number below 40 is accepted here.
-                        if (drawsPerrLessFrequency[posFromStart] < 40)
+                        // More high than low: only a number up to 40 is accepted here.
+                        if (drawsPerrLessFrequency[posFromStart] <= 40)
                         {
                             results.Add(drawsPerrLessFrequency[posFromStart]);
                             previousNum++;
@@ -836,7 +836,7 @@ namespace KinoStats
                     else
                     {
 
-                        if (drawsPerrLessFrequency[posFromEnd] < 40)
+                        if (drawsPerrLessFrequency[posFromEnd] <= 40)
                         {
                             results.Add(drawsPerrLessFrequency[posFromEnd]);
 

@@ -40,7 +40,7 @@ namespace KinoStats.Tests
                 bool atStart = fromStart == fromEnd;
                 int candidate = atStart ? order[start++] : order[end--];
                 int low = picks.Count(x => x <= 40), high = picks.Count - low;
-                if (low == high || (low > high ? candidate > 40 : candidate < 40))
+                if (low == high || (low > high ? candidate > 40 : candidate <= 40))
                 {
                     picks.Add(candidate);
                     if (atStart) fromStart++; else fromEnd++;
