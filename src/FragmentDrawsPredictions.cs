@@ -319,7 +319,7 @@ namespace KinoStats
 
                 Console.WriteLine("networkDownEx thrown with message: " + networkDownEx.Message);
 
-                ((MainActivity)Activity).ShownableToGetDrawsErrorSnackbarMessage();
+                ((MainActivity)Activity).ShowUnableToGetDrawsErrorSnackbarMessage();
 
                 // Same failure marker as above, so the caller abandons the whole date range.
                 return new int[1];
@@ -330,7 +330,7 @@ namespace KinoStats
 
                 Console.WriteLine("networkDownEx thrown with message: " + networkDownEx2.Message);
 
-                ((MainActivity)Activity).ShownableToGetDrawsErrorSnackbarMessage();
+                ((MainActivity)Activity).ShowUnableToGetDrawsErrorSnackbarMessage();
 
                 return new int[1];
             }
@@ -340,7 +340,7 @@ namespace KinoStats
 
                 Console.WriteLine("ex thrown with message: " + ex.Message);
 
-                ((MainActivity)Activity).ShownableToGetDrawsErrorSnackbarMessage();
+                ((MainActivity)Activity).ShowUnableToGetDrawsErrorSnackbarMessage();
 
                 // Other exceptions are reported and then rethrown, so they surface in the caller
                 // instead of becoming the failure marker.

@@ -338,14 +338,14 @@ namespace KinoStats
         }
 
         /// <summary>
-        /// Dismiss = true shows a new dialog and false closes the current one. Everything runs
+        /// show = true shows a new dialog and false closes the current one. Everything runs
         /// through RunOnUiThread, so it may be called from a background thread.
         /// </summary>
-        private void DisplayLoadingMessage(bool Dismiss, string Title = "Saving Data to the Server", string Message = "Please wait...")
+        private void DisplayLoadingMessage(bool show, string Title = "Saving Data to the Server", string Message = "Please wait...")
         {
             Activity.RunOnUiThread(() =>
             {
-                if (Dismiss)
+                if (show)
                 {
                     progressDialog = new ProgressDialog(Activity);
                     progressDialog.SetTitle(Title);

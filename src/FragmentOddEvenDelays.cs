@@ -313,7 +313,7 @@ namespace KinoStats
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(networkDownEx);
                 Console.WriteLine("networkDownEx thrown with message: " + networkDownEx.Message);
                 var MainActivity = (MainActivity)Activity;
-                MainActivity.ShownableToGetDrawsErrorSnackbarMessage();
+                MainActivity.ShowUnableToGetDrawsErrorSnackbarMessage();
 
                 return String.Empty;
             }
@@ -322,7 +322,7 @@ namespace KinoStats
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
                 Console.WriteLine("ex thrown with message: " + ex.Message);
                 var MainActivity = (MainActivity)Activity;
-                MainActivity.ShownableToGetDrawsErrorSnackbarMessage();
+                MainActivity.ShowUnableToGetDrawsErrorSnackbarMessage();
                 throw;
             }
 

@@ -594,7 +594,7 @@ namespace KinoStats
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
-                ((MainActivity)Activity).ShownableToGetDrawsErrorSnackbarMessage();
+                ((MainActivity)Activity).ShowUnableToGetDrawsErrorSnackbarMessage();
             }
 
         }

@@ -502,14 +502,14 @@ namespace KinoStats
             {
                 Crashes.TrackError(networkDownEx);
                 System.Console.WriteLine("networkDownEx thrown with message: " + networkDownEx.Message);
-                ((MainActivity)Activity).ShownableToGetDrawsErrorSnackbarMessage();
+                ((MainActivity)Activity).ShowUnableToGetDrawsErrorSnackbarMessage();
                 return string.Empty;
             }
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
                 System.Console.WriteLine("ex thrown with message: " + ex.Message);
-                ((MainActivity)Activity).ShownableToGetDrawsErrorSnackbarMessage();
+                ((MainActivity)Activity).ShowUnableToGetDrawsErrorSnackbarMessage();
                 throw;
             }
 

@@ -688,11 +688,11 @@ namespace KinoStats
         /// Passing true creates and shows a new non-cancelable dialog. Passing false dismisses the
         /// current one. Both run on the UI thread.
         /// </summary>
-        void DisplayLoadingMessage(bool Dismiss, string Title = "Saving Data to the Server", string Message = "Please wait...")
+        void DisplayLoadingMessage(bool show, string Title = "Saving Data to the Server", string Message = "Please wait...")
         {
             Activity.RunOnUiThread(() =>
             {
-                if (Dismiss)
+                if (show)
                 {
                     progressDialog = new ProgressDialog(Activity);
                     progressDialog.SetTitle(Title);

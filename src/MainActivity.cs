@@ -126,8 +126,8 @@ namespace KinoStats
 
             // The thresholds are read once per activity creation, with defaults of 2 clicks per
             // run and 5 stored clicks. Changes made later take effect on the next creation.
-            MaximumDisplayAdAfterFeaturesClickedInOneRun = Xamarin.Essentials.Preferences.Get("DisplayAdAfterFeaturesClickedInOneRun", 2);
-            MaximumDisplayAdAfterFeaturesClicked = Xamarin.Essentials.Preferences.Get("DisplayAdAfterFeaturesClicked", 5);
+            MaximumDisplayAdAfterFeaturesClickedInOneRun = Xamarin.Essentials.Preferences.Get("DisplayAdAfterFeaturesClickedInOneRun", Settings.DisplayAdAfterFeaturesClickedInOneRunDefault);
+            MaximumDisplayAdAfterFeaturesClicked = Xamarin.Essentials.Preferences.Get("DisplayAdAfterFeaturesClicked", Settings.DisplayAdAfterFeaturesClickedDefault);
 
             DrawerLayout drawer = FindViewById<DrawerLayout>(Resource.Id.drawer_layout);
             ActionBarDrawerToggle toggle = new ActionBarDrawerToggle(this, drawer, toolbar, Resource.String.navigation_drawer_open, Resource.String.navigation_drawer_close);
@@ -180,7 +180,7 @@ namespace KinoStats
                 Android.Util.Log.Info(TAG, "Status = " + consentStatus);
 
                 // User's consent status successfully updated.
-                // Step 3 - Load and show the consent form.
+                // Load and show the consent form.
                 LoadConsentForm();
             }, errorDescription =>
             {
@@ -233,8 +233,8 @@ namespace KinoStats
         {
             // The stored value defaults to false. Once true, it means the guide has already been
             // shown, so the guide appears only on the first launch.
-            var firstTime = Xamarin.Essentials.Preferences.Get("IsFirstTimeUser", false);
-            if (!firstTime)
+            var userGuideShown = Xamarin.Essentials.Preferences.Get("IsFirstTimeUser", Settings.IsFirstTimeUserDefault);
+            if (!userGuideShown)
             {
                 ShowUserGuideDialog();
             }
@@ -318,9 +318,9 @@ namespace KinoStats
         /// the same section again keeps its adapter and tabs, and callers then just select a tab.
         /// The tab count passed to each adapter must equal the tabs added just before it.
         /// </summary>
-        public void SetCurrentViewpager(PagerAdapterTypesEnum personTypesEnum = PagerAdapterTypesEnum.OddEven)
+        public void SetCurrentViewpager(PagerAdapterTypesEnum pagerAdapterType = PagerAdapterTypesEnum.OddEven)
         {
-            switch (personTypesEnum)
+            switch (pagerAdapterType)
             {
                 case PagerAdapterTypesEnum.OddEven:
                     if (!(CurrentViewPagerAdapter is PagerAdapterOddEven))
@@ -599,7 +599,7 @@ namespace KinoStats
         {
             if (!PurchaseFunctions.HasPurchasedAdRemoval())
             {
-                var FeaturesClicked = Xamarin.Essentials.Preferences.Get("FeaturesClicked", 0);
+                var FeaturesClicked = Xamarin.Essentials.Preferences.Get("FeaturesClicked", Settings.FeaturesClickedDefault);
                 FeaturesClicked = FeaturesClicked + 1;
                 ApplicationState.FeaturesClickedInOneRun = ApplicationState.FeaturesClickedInOneRun + 1;
                 // The incremented count is saved on every click, before the gate is checked, so
@@ -753,20 +753,20 @@ namespace KinoStats
         }
 
 
-        public void ShownableToGetDrawsErrorSnackbarMessage()
+        public void ShowUnableToGetDrawsErrorSnackbarMessage()
         {
             DisplayLoadingMessage(false, "Saving Data to the Server", "Please wait...");
             DisplaySnackBarMessage(GetString(Resource.String.AnErrorOccoredWhileGetingData), Snackbar.LengthIndefinite);
         }
 
         /// <summary>
-        /// Snackbar.LengthLong is 0. Only that duration gets no OK action. Every other value,
+        /// Only Snackbar.LengthLong gets no OK action. Every other value,
         /// including the indefinite default, gets an OK button the user can dismiss it with.
         /// </summary>
         public void DisplaySnackBarMessage(string message, int snackbarDuration = Snackbar.LengthIndefinite)
         {
             Snackbar snackbar;
-            if (snackbarDuration == 0)
+            if (snackbarDuration == Snackbar.LengthLong)
             {
                 snackbar = Snackbar.Make(FindViewById(Resource.Id.main_layout), message, snackbarDuration);
             }
@@ -780,9 +780,9 @@ namespace KinoStats
                     .SetActionTextColor(Android.Graphics.Color.LightBlue);
             }
             
-            var snackBarView = snackbar.View.FindViewById<TextView>(Google.Android.Material.Resource.Id.snackbar_text);
+            var snackbarTextView = snackbar.View.FindViewById<TextView>(Google.Android.Material.Resource.Id.snackbar_text);
             // This allows up to six lines, so long messages are not cut short.
-            snackBarView.SetMaxLines(6);
+            snackbarTextView.SetMaxLines(6);
             snackbar.Show();
         }
         /// <summary>
@@ -818,12 +818,12 @@ namespace KinoStats
         /// </summary>
         private async void ShowReviewAppDialog()
         {
-            var reviewClicked = Xamarin.Essentials.Preferences.Get("ReviewClickedOrIgnored", false);
+            var reviewClicked = Xamarin.Essentials.Preferences.Get("ReviewClickedOrIgnored", Settings.ReviewClickedOrIgnoredDefault);
             if (!reviewClicked)
             {
                 await Task.Delay(1000);
-                int ReviewHolderHasBeenLoadedTimes = Xamarin.Essentials.Preferences.Get("ReviewHolderHasBeenLoadedTimes", 0);
-                var ReviewShowAfterTimes = Xamarin.Essentials.Preferences.Get("ReviewShowAfterTimes", 12); //12 times
+                int ReviewHolderHasBeenLoadedTimes = Xamarin.Essentials.Preferences.Get("ReviewHolderHasBeenLoadedTimes", Settings.ReviewHolderHasBeenLoadedTimesDefault);
+                var ReviewShowAfterTimes = Xamarin.Essentials.Preferences.Get("ReviewShowAfterTimes", Settings.ReviewShowAfterTimesDefault);
                 var builder = new AlertDialog.Builder(this, Resource.Style.MyAlertDialogTheme);
                 // The "No thanks" button is offered only once the counter has reached 29, so early
                 // prompts can only be postponed or accepted.
@@ -864,11 +864,11 @@ namespace KinoStats
         /// Passing true always creates and shows a new dialog and replaces the field. Only the most
         /// recent dialog can then be dismissed by passing false.
         /// </summary>
-        public void DisplayLoadingMessage(bool Dismiss, string Title = "Saving Data to the Server", string Message = "Please wait...")
+        public void DisplayLoadingMessage(bool show, string Title = "Saving Data to the Server", string Message = "Please wait...")
         {
             RunOnUiThread(() =>
             {
-                if (Dismiss)
+                if (show)
                 {
 
                     progressDialog = new ProgressDialog(this, Resource.Style.MyAlertDialogTheme);
@@ -983,7 +983,7 @@ namespace KinoStats
         {
             var intent = new Intent(Intent.ActionView, global::Android.Net.Uri.Parse(url));
             intent.AddFlags(ActivityFlags.NoHistory | ActivityFlags.MultipleTask);
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 intent.AddFlags(ActivityFlags.NewDocument);
             }
@@ -1010,7 +1010,7 @@ namespace KinoStats
                 var pendingPurchases = await PurchaseFunctions.GetPendingPurchases();
                 if (pendingPurchases)
                 {
-                    DisplaySnackBarMessage(this.BaseContext.GetString(Resource.String.AppHasPaymentPendingConfirmationMessage), 0);
+                    DisplaySnackBarMessage(this.BaseContext.GetString(Resource.String.AppHasPaymentPendingConfirmationMessage), Snackbar.LengthLong);
                 }
             }
         }
@@ -1029,13 +1029,13 @@ namespace KinoStats
 
         public async Task ShareUri(string uri, string title)
         {
-            var request2 = new Xamarin.Essentials.ShareTextRequest
+            var request = new Xamarin.Essentials.ShareTextRequest
             {
                 Uri = uri,
                 Title = title
             };
 
-            await Xamarin.Essentials.Share.RequestAsync(request2).ConfigureAwait(false);
+            await Xamarin.Essentials.Share.RequestAsync(request).ConfigureAwait(false);
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace KinoStats
         /// <summary>
         /// Backdated by the same 30 minutes that MinimumDelayInMinutesBetweenAdsPassed requires.
         /// </summary>
-        public DateTime LastDateTimeAdDisplayed { get; set; } = DateTime.Now.AddMinutes(-30);
+        public DateTime LastDateTimeAdDisplayed { get; set; } = DateTime.Now.AddMinutes(-Settings.MinimumMinutesDifferenceBetweenAds);
       
         public DateTime DateFrom { get; set; } = DateTime.Now;
         public DateTime DateTo { get; set; } = DateTime.Now;
@@ -122,7 +122,7 @@ namespace KinoStats
         public bool MinimumDelayInMinutesBetweenAdsPassed(DateTime currentDateTime)
         {
             // Strictly greater: a gap of exactly 30 minutes still blocks the ad.
-            return DateFunctions.CalculateTimeDifferenceInMinutes(LastDateTimeAdDisplayed, currentDateTime) > 30;
+            return DateFunctions.CalculateTimeDifferenceInMinutes(LastDateTimeAdDisplayed, currentDateTime) > Settings.MinimumMinutesDifferenceBetweenAds;
         }
     }
 }
