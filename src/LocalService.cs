@@ -407,23 +407,23 @@ namespace KinoStats
                 ctr = 0;
                 for (; ctr < rootObject.content.Count; ctr++)
                 {
-                    var o = 0;
+                    var oddCount = 0;
                     for (var y = 0; y < rootObject.content[ctr].winningNumbers.list.Count; y++)
                     {
                         if (DisplayFunctions.IsOdd(rootObject.content[ctr].winningNumbers.list[y]))
                         {
-                            o++;
+                            oddCount++;
                         }
                     }
                     // Ten odd numbers count as a draw. More than ten count as odd, and fewer than
                     // ten count as even.
-                    if (o > 10)
+                    if (oddCount > 10)
                     {
                         DayResults = DayResults + OddFirstLetter;
                         drawType = -1;
                         oddCounter++;
                     }
-                    else if (o == 10)
+                    else if (oddCount == 10)
                     {
                         DayResults = DayResults + DrawFirstLetter;
                         drawType = 0;
@@ -576,95 +576,94 @@ namespace KinoStats
                     // minute tries again.
                     FirstRun = false;
                     lastTimeCheck = currentminute;
-                    var results2 = new List<int>();
+                    var digitCounts = new List<int>();
                     List<string> resultsTime = new List<string>();
-                    List<int> resultsTimeInt = new List<int>();
+                    List<int> lastPositions = new List<int>();
                     AllColumnResults = new List<int>();
-                    List<int> results3 = new List<int>();
+                    List<int> totalDigitCounts = new List<int>();
 
                     for (var w = 0; w < 10; w++)
                     {
-                        results2.Add(0);
-                        resultsTimeInt.Add(0);
-                        results3.Add(0);
+                        digitCounts.Add(0);
+                        lastPositions.Add(0);
+                        totalDigitCounts.Add(0);
                         resultsTime.Add(string.Empty);
                     }
 
-                    DateTime firstTimeTmp = DateFunctions.GetFirstDrawTime();
+                    DateTime firstDrawTime = DateFunctions.GetFirstDrawTime();
                     for (var i = 0; i < rootObject.content.Count; i++)
                     {
                         var NumberOddCount = 0;
 
-                        // results2 and resultsTime are cleared for every draw. resultsTimeInt is
+                        // digitCounts and resultsTime are cleared for every draw. lastPositions is
                         // not cleared, so a digit that is missing from this draw keeps the
                         // position it had in an earlier draw.
                         for (int k = 0; k < 10; k++)
                         {
-                            results2[k] = 0;
+                            digitCounts[k] = 0;
                             resultsTime[k] = string.Empty;
                         }
 
                         for (int j = 0; j < rootObject.content[i].winningNumbers.list.Count; j++)
                         {
                             // Buckets each winning number by its last digit. For example, 47 goes
-                            // to bucket 7 and 30 goes to bucket 0. resultsTimeInt records the
+                            // to bucket 7 and 30 goes to bucket 0. lastPositions records the
                             // index of the last number in the list that had that digit.
-                            var numberF = rootObject.content[i].winningNumbers.list[j] % 10;
-                            switch (numberF)
+                            var lastDigit = rootObject.content[i].winningNumbers.list[j] % 10;
+                            switch (lastDigit)
                             {
                                 case 0:
-                                    results2[0] += 1;
-                                    resultsTimeInt[0] = j;
-                                    resultsTime[0] = firstTimeTmp.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
+                                    digitCounts[0] += 1;
+                                    lastPositions[0] = j;
+                                    resultsTime[0] = firstDrawTime.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
                                     break;
                                 case 1:
-                                    results2[1] += 1;
-                                    resultsTimeInt[1] = j;
-                                    resultsTime[1] = firstTimeTmp.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
+                                    digitCounts[1] += 1;
+                                    lastPositions[1] = j;
+                                    resultsTime[1] = firstDrawTime.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
                                     break;
                                 case 2:
-                                    results2[2] += 1;
-                                    resultsTimeInt[2] = j;
-                                    resultsTime[2] = firstTimeTmp.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
+                                    digitCounts[2] += 1;
+                                    lastPositions[2] = j;
+                                    resultsTime[2] = firstDrawTime.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
                                     break;
                                 case 3:
-                                    results2[3] += 1;
-                                    resultsTimeInt[3] = j;
-                                    resultsTime[3] = firstTimeTmp.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
+                                    digitCounts[3] += 1;
+                                    lastPositions[3] = j;
+                                    resultsTime[3] = firstDrawTime.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
                                     break;
                                 case 4:
-                                    results2[4] += 1;
-                                    resultsTimeInt[4] = j;
-                                    resultsTime[4] = firstTimeTmp.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
+                                    digitCounts[4] += 1;
+                                    lastPositions[4] = j;
+                                    resultsTime[4] = firstDrawTime.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
                                     break;
                                 case 5:
-                                    results2[5] += 1;
-                                    resultsTimeInt[5] = j;
-                                    resultsTime[5] = firstTimeTmp.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
+                                    digitCounts[5] += 1;
+                                    lastPositions[5] = j;
+                                    resultsTime[5] = firstDrawTime.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
                                     break;
                                 case 6:
-                                    results2[6] += 1;
-                                    resultsTimeInt[6] = j;
-                                    resultsTime[6] = firstTimeTmp.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
+                                    digitCounts[6] += 1;
+                                    lastPositions[6] = j;
+                                    resultsTime[6] = firstDrawTime.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
                                     break;
                                 case 7:
-                                    results2[7] += 1;
-                                    resultsTimeInt[7] = j;
-                                    resultsTime[7] = firstTimeTmp.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
+                                    digitCounts[7] += 1;
+                                    lastPositions[7] = j;
+                                    resultsTime[7] = firstDrawTime.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
                                     break;
                                 case 8:
-                                    results2[8] += 1;
-                                    resultsTimeInt[8] = j;
-                                    resultsTime[8] = firstTimeTmp.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
+                                    digitCounts[8] += 1;
+                                    lastPositions[8] = j;
+                                    resultsTime[8] = firstDrawTime.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
                                     break;
                                 case 9:
-                                    results2[9] += 1;
-                                    resultsTimeInt[9] = j;
-                                    resultsTime[9] = firstTimeTmp.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
+                                    digitCounts[9] += 1;
+                                    lastPositions[9] = j;
+                                    resultsTime[9] = firstDrawTime.AddMinutes(i * 5).ToString("HH:mm", CultureInfo.InvariantCulture);
                                     break;
                             }
-                            var tempNum = rootObject.content[i].winningNumbers.list[j];
-                            if (DisplayFunctions.IsOdd(tempNum))
+                            if (DisplayFunctions.IsOdd(rootObject.content[i].winningNumbers.list[j]))
                             {
                                 NumberOddCount++;
                             }
@@ -672,7 +671,7 @@ namespace KinoStats
 
                         for (int k = 0; k < 10; k++)
                         {
-                            results3[k] += results2[k];
+                            totalDigitCounts[k] += digitCounts[k];
                         }
 
                         // The column for a draw is the last digit that occurs most often. IndexOf
@@ -680,20 +679,18 @@ namespace KinoStats
                         // digits, the one with the smallest recorded position then wins. For
                         // example, if digits 3 and 8 both appear 4 times, with positions 15 and 6,
                         // digit 8 is chosen.
-                        int IntMax = results2.Max();
-                        int MaxPosition = results2.IndexOf(IntMax);
-                        int minresultsTimeInt = resultsTimeInt[MaxPosition];
+                        int maxCount = digitCounts.Max();
+                        int MaxPosition = digitCounts.IndexOf(maxCount);
+                        int minPosition = lastPositions[MaxPosition];
 
                         for (int j = 0; j < 10; j++)
                         {
-                            if (results2[j] == IntMax)
+                            if (digitCounts[j] == maxCount)
                             {
-                                int tcur = minresultsTimeInt;
-                                int ttotal = resultsTimeInt[j];
-                                if (ttotal < tcur)
+                                if (lastPositions[j] < minPosition)
                                 {
                                     MaxPosition = j;
-                                    minresultsTimeInt = ttotal;
+                                    minPosition = lastPositions[j];
                                 }
                             }
                         }
@@ -706,19 +703,19 @@ namespace KinoStats
 
                     var total = 0;
 
-                    var MyTime = DateTime.Now;
+                    var now = DateTime.Now;
 
-                    var mytemp = DateFunctions.GetFirstDrawTime();
+                    var slotTime = DateFunctions.GetFirstDrawTime();
                     // Counts the 5-minute slots from the first draw time up to now. The loop runs
                     // at least once, so total is never below 1. For example, with a first draw at
                     // 09:00 and a current time of 09:12, the steps are 09:05, 09:10 and 09:15,
                     // giving total = 3.
                     do
                     {
-                        mytemp = mytemp.AddMinutes(5);
+                        slotTime = slotTime.AddMinutes(5);
                         total++;
 
-                    } while (mytemp < MyTime);
+                    } while (slotTime < now);
 
 
                     var timeStart = 0;
@@ -735,7 +732,7 @@ namespace KinoStats
                         timeStart = timeEnd - 23;
                     }
 
-                    DateTime firstTimeTmp2 = DateFunctions.GetFirstDrawTime();
+                    DateTime keysFirstDrawTime = DateFunctions.GetFirstDrawTime();
 
                     title = "Δεν κερδίζουν: ";
                     var max = 0;
@@ -745,17 +742,17 @@ namespace KinoStats
                     // never won is recorded together with its play count.
                     do
                     {
-                        var result2 = AddProgram(AllColumnResults, timeStart, timeEnd, OnlyZeroRepeatsValue, RepeatsSpinnerSelectionValue);
-                        if (result2.won == false)
+                        var programResult = AddProgram(AllColumnResults, timeStart, timeEnd, OnlyZeroRepeatsValue, RepeatsSpinnerSelectionValue);
+                        if (programResult.won == false)
                         {
-                            if (result2.timesPlayed > max)
+                            if (programResult.timesPlayed > max)
                             {
-                                max = result2.timesPlayed;
+                                max = programResult.timesPlayed;
                             }
                             // The keys are HH:mm times of distinct slots, because timeStart only
                             // increases. Within a single day, Add therefore never sees the same
                             // key twice.
-                            dictionary.Add(firstTimeTmp2.AddMinutes(5 * timeStart).ToString("HH:mm"), result2.timesPlayed);
+                            dictionary.Add(keysFirstDrawTime.AddMinutes(5 * timeStart).ToString("HH:mm"), programResult.timesPlayed);
                         }
                         timeStart++;
                     } while ((timeStart < (timeEnd - 3)) && timeStart < 155);
@@ -845,28 +842,28 @@ namespace KinoStats
 
         public MiscResults.StatisticsResult AddProgram(List<int> AllRows, int TimeStart, int TimeEnd, bool onlyZero = true, int repeats = 0)
         {
-            var tempTimeUne = DateFunctions.GetFirstDrawTime();
+            var firstDrawTime = DateFunctions.GetFirstDrawTime();
 
-            int TimesMayWon = 0;
-            string timelolite = "";
-            int showhowmany = 0;
+            int timesPlayed = 0;
+            string timeFound = "";
+            int firstColumnsCount = 0;
 
 
-            List<int> allprev = new List<int>();
+            List<int> firstColumns = new List<int>();
             // With FirstAppearRows, only the first FirstAppearRowsPositionValue+1 distinct columns
             // seen from TimeStart onward take part. The rows loop below skips every other column.
             if (FirstAppearRowsEnabled)
             {
-                showhowmany = FirstAppearRowsPositionValue + 1;
+                firstColumnsCount = FirstAppearRowsPositionValue + 1;
                 int row = TimeStart;
                 do
                 {
-                    if (allprev.Contains(AllRows[row]) == false)
+                    if (firstColumns.Contains(AllRows[row]) == false)
                     {
-                        allprev.Add(AllRows[row]);
+                        firstColumns.Add(AllRows[row]);
                     }
                     row++;
-                } while (row < TimeEnd && allprev.Count < showhowmany);
+                } while (row < TimeEnd && firstColumns.Count < firstColumnsCount);
             }
 
             var results = new List<int>();
@@ -878,7 +875,7 @@ namespace KinoStats
             bool won = false;
             int timesWon = 0;
 
-            int timesMayWeWillWon = 0;
+            int timesPlayedToWin = 0;
 
             // add is how many following draws one play covers. With onlyZero it is 1, which means
             // the next draw only. Otherwise it is 2, the next draw and the one after it.
@@ -890,28 +887,28 @@ namespace KinoStats
 
             for (int i = TimeStart; i <= TimeEnd; i++)
             {
-                for (int roll = 0; roll < 10; roll++)
+                for (int column = 0; column < 10; column++)
                 {
                     if (FirstAppearRowsEnabled)
                     {
-                        if (allprev.Contains(roll) == false)
+                        if (firstColumns.Contains(column) == false)
                         {
                             continue;
                         }
                     }
                     // A column's first appearance only starts its count. Plays are counted from
                     // the second appearance onward.
-                    if (AllRows[i] == roll && results[roll] == 0)
+                    if (AllRows[i] == column && results[column] == 0)
                     {
-                        results[roll] = results[roll] + 1;
+                        results[column] = results[column] + 1;
                     }
-                    else if (AllRows[i] == roll && results[roll] >= 1)
+                    else if (AllRows[i] == column && results[column] >= 1)
                     {
-                        results[roll] = results[roll] + 1;
+                        results[column] = results[column] + 1;
 
                         // Once a column has appeared more than the repeat setting plus two times,
                         // further appearances are not counted as plays.
-                        if (results[roll] > RepeatsSpinnerSelectionValue + 2)
+                        if (results[column] > RepeatsSpinnerSelectionValue + 2)
                         {
                             continue;
                         }
@@ -921,13 +918,13 @@ namespace KinoStats
                         // nothing is counted, because no later draw exists to check.
                         if (i + add <= TimeEnd)
                         {
-                            TimesMayWon = TimesMayWon + add;
+                            timesPlayed = timesPlayed + add;
                         }
                         else
                         {
                             if (i != TimeEnd)
                             {
-                                TimesMayWon++;
+                                timesPlayed++;
                             }
                             else
                             {
@@ -938,39 +935,39 @@ namespace KinoStats
 
                         if (i + add <= TimeEnd)
                         {
-                            if (AllRows[i + 1] == roll)
+                            if (AllRows[i + 1] == column)
                             {
                                 won = true;
                                 timesWon++;
                                 if (timesWon == 1)
                                 {
-                                    // timesMayWeWillWon keeps the play count at the moment of the
+                                    // timesPlayedToWin keeps the play count at the moment of the
                                     // first win.
-                                    timesMayWeWillWon = TimesMayWon;
+                                    timesPlayedToWin = timesPlayed;
                                 }
                                 // In 0+1 mode, a hit on the next draw refunds the second play when
-                                // the draw after that is not the same column, so TimesMayWon goes
+                                // the draw after that is not the same column, so timesPlayed goes
                                 // down by one.
                                 if (!onlyZero)
                                 {
-                                    if (AllRows[i + 2] != roll)
+                                    if (AllRows[i + 2] != column)
                                     {
-                                        TimesMayWon--;
+                                        timesPlayed--;
                                     }
                                 }
                                 // Each win is appended as "<plays>η HH:mm", using the time of the
                                 // winning draw.
-                                timelolite = timelolite + TimesMayWon + "η " + tempTimeUne.AddMinutes((i + 1) * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + ", ";
+                                timeFound = timeFound + timesPlayed + "η " + firstDrawTime.AddMinutes((i + 1) * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + ", ";
                             }
-                            else if (AllRows[i + add] == roll)
+                            else if (AllRows[i + add] == column)
                             {
                                 won = true;
                                 timesWon++;
                                 if (timesWon == 1)
                                 {
-                                    timesMayWeWillWon = TimesMayWon;
+                                    timesPlayedToWin = timesPlayed;
                                 }
-                                timelolite = timelolite + TimesMayWon + "η " + tempTimeUne.AddMinutes((i + 2) * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + ", ";
+                                timeFound = timeFound + timesPlayed + "η " + firstDrawTime.AddMinutes((i + 2) * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + ", ";
                             }
                         }
                         else
@@ -979,14 +976,14 @@ namespace KinoStats
                             // produce a win.
                             if (i + 1 == TimeEnd)
                             {
-                                if (AllRows[i + 1] == roll)
+                                if (AllRows[i + 1] == column)
                                 {
                                     won = true;
                                     timesWon++;
-                                    if (AllRows[i + 1] == roll)
+                                    if (AllRows[i + 1] == column)
                                     {
-                                        timelolite = timelolite + TimesMayWon + "η " +
-                                                     tempTimeUne.AddMinutes((i + 1) * 5)
+                                        timeFound = timeFound + timesPlayed + "η " +
+                                                     firstDrawTime.AddMinutes((i + 1) * 5)
                                                          .ToString("HH:mm", CultureInfo.InvariantCulture) + ", ";
                                     }
                                 }
@@ -998,25 +995,25 @@ namespace KinoStats
             }
 
 
-            var resr = new MiscResults.StatisticsResult
+            var statisticsResult = new MiscResults.StatisticsResult
             {
                 results = results
             };
             if (won)
             {
-                resr.won = true;
+                statisticsResult.won = true;
             }
             else
             {
-                resr.won = false;
+                statisticsResult.won = false;
             }
 
-            resr.timesWon = timesWon;
-            resr.timesPlayed = TimesMayWon;
-            resr.timeFound = timelolite;
-            resr.timesWePlayToWon = timesMayWeWillWon;
+            statisticsResult.timesWon = timesWon;
+            statisticsResult.timesPlayed = timesPlayed;
+            statisticsResult.timeFound = timeFound;
+            statisticsResult.timesWePlayToWon = timesPlayedToWin;
 
-            return resr;
+            return statisticsResult;
         }
 
         private void CreateNotificationChannel()
@@ -1055,22 +1052,21 @@ namespace KinoStats
         {
             var desc = base.GetString(Resource.String.service_id2);
 
-            NotificationChannel notificationChannel1;
-            notificationChannel1 = new NotificationChannel(notIDSilent, GetString(Resource.String.channel_name), NotificationImportance.High)
+            var notificationChannel = new NotificationChannel(notIDSilent, GetString(Resource.String.channel_name), NotificationImportance.High)
             {
                 Description = desc,
                 Name = GetString(Resource.String.channel_name2)
             };
-            notificationChannel1.EnableLights(true);
-            notificationChannel1.LightColor = (int)Color.Red;
+            notificationChannel.EnableLights(true);
+            notificationChannel.LightColor = (int)Color.Red;
             // Sound and vibration are turned off on the silent channel, so that refreshes every
             // few minutes do not make noise. Alerts are produced separately in ShowNotification.
-            notificationChannel1.SetSound(null, null);
-            notificationChannel1.EnableVibration(false);
-            notificationChannel1.SetBypassDnd(true);
-            notificationChannel1.LockscreenVisibility = NotificationVisibility.Public;
+            notificationChannel.SetSound(null, null);
+            notificationChannel.EnableVibration(false);
+            notificationChannel.SetBypassDnd(true);
+            notificationChannel.LockscreenVisibility = NotificationVisibility.Public;
 
-            nm.CreateNotificationChannel(notificationChannel1);
+            nm.CreateNotificationChannel(notificationChannel);
         }
     }
 }
