@@ -324,11 +324,11 @@ namespace KinoStats
                 // Same failure marker as above, so the caller abandons the whole date range.
                 return new int[1];
             }
-            catch (HttpRequestException networkDownEx2)
+            catch (HttpRequestException httpRequestEx)
             {
-                Crashes.TrackError(networkDownEx2);
+                Crashes.TrackError(httpRequestEx);
 
-                Console.WriteLine("networkDownEx thrown with message: " + networkDownEx2.Message);
+                Console.WriteLine("networkDownEx thrown with message: " + httpRequestEx.Message);
 
                 ((MainActivity)Activity).ShowUnableToGetDrawsErrorSnackbarMessage();
 
@@ -513,7 +513,7 @@ namespace KinoStats
             ShowPredictionsSpinner.Adapter = adapter;
             // Default position 3, that is 4 numbers. Setting the selection fires ItemSelected,
             // which stores the position and the count.
-            ShowPredictionsSpinner.SetSelection(Preferences.Get(nameof(ApplicationState.HowManyPredictionNumbersPosition), 3));
+            ShowPredictionsSpinner.SetSelection(Preferences.Get(nameof(ApplicationState.HowManyPredictionNumbersPosition), Settings.HowManyPredictionNumbersPositionDefault));
         }
 
         private void UnlockDateRange()
@@ -595,18 +595,18 @@ namespace KinoStats
             TextView featureTitle = instruction.FindViewById<TextView>(Resource.Id.featureTitle);
             TextView featureDescription = instruction.FindViewById<TextView>(Resource.Id.featureDescription);
 
-            string feature1Description = DisplayFunctions.GetFeatureHtmlDescription(GetString(Resource.String.image10), GetString(Resource.String.viewFeatureDescription), true);
+            string featureTitleHtml = DisplayFunctions.GetFeatureHtmlDescription(GetString(Resource.String.image10), GetString(Resource.String.viewFeatureDescription), true);
 
-            featureTitle.SetText(AndroidX.Core.Text.HtmlCompat.FromHtml(feature1Description, AndroidX.Core.Text.HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
+            featureTitle.SetText(AndroidX.Core.Text.HtmlCompat.FromHtml(featureTitleHtml, AndroidX.Core.Text.HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
 
-            var firstList = new List<Message>();
-            firstList.Add(new Message { Title = GetString(Resource.String.order), Content = GetString(Resource.String.clickXToStartOrderingYButton, GetString(Resource.String.syncDatabase)) });
-            firstList.Add(new Message { Title = GetString(Resource.String.clear), Content = GetString(Resource.String.clickXToClearAllHistoryInfo) });
+            var messages = new List<Message>();
+            messages.Add(new Message { Title = GetString(Resource.String.order), Content = GetString(Resource.String.clickXToStartOrderingYButton, GetString(Resource.String.syncDatabase)) });
+            messages.Add(new Message { Title = GetString(Resource.String.clear), Content = GetString(Resource.String.clickXToClearAllHistoryInfo) });
 
-            string feature1Description2 = DisplayFunctions.GetHtmlText(firstList) +
+            string featureDescriptionHtml = DisplayFunctions.GetHtmlText(messages) +
                                             DisplayFunctions.GetHistoryHtmlDescription();
 
-            featureDescription.SetText(AndroidX.Core.Text.HtmlCompat.FromHtml(feature1Description2, AndroidX.Core.Text.HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
+            featureDescription.SetText(AndroidX.Core.Text.HtmlCompat.FromHtml(featureDescriptionHtml, AndroidX.Core.Text.HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
 
             var textTitle = DisplayFunctions.GetHTMLTitle(new TextView(Activity), GetString(Resource.String.infoTitle), (int)Resources.GetDimension(Resource.Dimension.textSize), GravityFlags.Center, Color.White);
 
@@ -635,9 +635,8 @@ namespace KinoStats
                 dateButton.Text = DateFunctions.ConvertDateToGreekString(dateSelected);
             });
 
-            var xx = base.Activity;
-            AndroidX.Fragment.App.FragmentManager m = xx.SupportFragmentManager;
-            frag.Show(m, FragmentDateFromPicker.TAG);
+            AndroidX.Fragment.App.FragmentManager fragmentManager = Activity.SupportFragmentManager;
+            frag.Show(fragmentManager, FragmentDateFromPicker.TAG);
         }
 
         void SelectDateTo(Button dateButton)
@@ -648,9 +647,8 @@ namespace KinoStats
                 dateButton.Text = DateFunctions.ConvertDateToGreekString(dateSelected);
             });
 
-            var xx = base.Activity;
-            AndroidX.Fragment.App.FragmentManager m = xx.SupportFragmentManager;
-            frag.Show(m, FragmentDateToPicker.TAG);
+            AndroidX.Fragment.App.FragmentManager fragmentManager = Activity.SupportFragmentManager;
+            frag.Show(fragmentManager, FragmentDateToPicker.TAG);
         }
 
         public async Task<string> ShowPredictionsAsync(int howManyPredictionNumbersToShow, DateTime dateFrom, DateTime dateTo, int fromDrawNumber, int toDrawNumber, CancellationToken ct)
@@ -759,17 +757,17 @@ namespace KinoStats
 
         /// <summary>
         /// Builds the suggestion list from numbers ordered from least to most drawn. Picks
-        /// alternate between the least-drawn end and the most-drawn end: previousNum counts picks
-        /// from the start and nextNum counts picks from the end. The list is kept balanced between
+        /// alternate between the least-drawn end and the most-drawn end: picksFromStart counts picks
+        /// from the start and picksFromEnd counts picks from the end. The list is kept balanced between
         /// numbers up to 40 and numbers above 40. Stops at numbersToReturn entries or when the two
         /// positions cross.
         /// </summary>
-        private static List<int> GetPredictions(List<int> drawsPerrLessFrequency, int numbersToReturn)
+        private static List<int> GetPredictions(List<int> numbersByLessFrequency, int numbersToReturn)
         {
             int posFromStart = 0;
-            int posFromEnd = drawsPerrLessFrequency.Count - 1;
-            int previousNum = 0;
-            int nextNum = 0;
+            int posFromEnd = numbersByLessFrequency.Count - 1;
+            int picksFromStart = 0;
+            int picksFromEnd = 0;
 
             List<int> results = new List<int>();
 
@@ -777,39 +775,39 @@ namespace KinoStats
             {
                 // Equal pick counts on both sides mean the next pick comes from the least-drawn
                 // end.
-                if (previousNum == nextNum)
+                if (picksFromStart == picksFromEnd)
                 {
                     // When low and high are even, the next candidate is taken whatever its value.
                     if (results.Count(x => x <= 40) == results.Count(y => y > 40))
                     {
-                        results.Add(drawsPerrLessFrequency[posFromStart]);
+                        results.Add(numbersByLessFrequency[posFromStart]);
 
                         posFromStart++;
 
-                        previousNum++;
+                        picksFromStart++;
                     }
                     else if (results.Count(x => x <= 40) > results.Count(y => y > 40))
                     {
-                        if (drawsPerrLessFrequency[posFromStart] > 40)
+                        if (numbersByLessFrequency[posFromStart] > 40)
                         {
-                            results.Add(drawsPerrLessFrequency[posFromStart]);
-                            previousNum++;
+                            results.Add(numbersByLessFrequency[posFromStart]);
+                            picksFromStart++;
                         }
                         posFromStart++;
                     }
                     else
                     {
                         // More high than low: only a number up to 40 is accepted here.
-                        if (drawsPerrLessFrequency[posFromStart] <= 40)
+                        if (numbersByLessFrequency[posFromStart] <= 40)
                         {
-                            results.Add(drawsPerrLessFrequency[posFromStart]);
-                            previousNum++;
+                            results.Add(numbersByLessFrequency[posFromStart]);
+                            picksFromStart++;
                         }
                         posFromStart++;
                     }
                 }
 
-                else if (previousNum > nextNum)
+                else if (picksFromStart > picksFromEnd)
                 {
 
                     // The same balancing rule applies while taking from the most-drawn end, moving
@@ -817,30 +815,30 @@ namespace KinoStats
                     if (results.Count(x => x <= 40) == results.Count(y => y > 40))
                     {
 
-                        results.Add(drawsPerrLessFrequency[posFromEnd]);
+                        results.Add(numbersByLessFrequency[posFromEnd]);
                         posFromEnd--;
 
-                        nextNum++;
+                        picksFromEnd++;
                     }
                     else if (results.Count(x => x <= 40) > results.Count(y => y > 40))
                     {
 
-                        if (drawsPerrLessFrequency[posFromEnd] > 40)
+                        if (numbersByLessFrequency[posFromEnd] > 40)
                         {
-                            results.Add(drawsPerrLessFrequency[posFromEnd]);
+                            results.Add(numbersByLessFrequency[posFromEnd]);
 
-                            nextNum++;
+                            picksFromEnd++;
                         }
                         posFromEnd--;
                     }
                     else
                     {
 
-                        if (drawsPerrLessFrequency[posFromEnd] <= 40)
+                        if (numbersByLessFrequency[posFromEnd] <= 40)
                         {
-                            results.Add(drawsPerrLessFrequency[posFromEnd]);
+                            results.Add(numbersByLessFrequency[posFromEnd]);
 
-                            nextNum++;
+                            picksFromEnd++;
                         }
                         posFromEnd--;
                     }

@@ -338,9 +338,9 @@ namespace KinoStats
             {
                 await task.ConfigureAwait(false);
             }
-            catch (TaskCanceledException caneledEx)
+            catch (TaskCanceledException canceledEx)
             {
-                System.Console.WriteLine("TaskCanceledException thrown with message: " + caneledEx.Message);
+                System.Console.WriteLine("TaskCanceledException thrown with message: " + canceledEx.Message);
             }
             catch (ObjectDisposedException disposedEx)
             {
@@ -541,14 +541,14 @@ namespace KinoStats
             List<String> drawTotalNumberMax = new List<String>();
             List<String> drawTotalNumberOdd = new List<String>();
             List<String> drawTotalNumberEven = new List<String>();
-            List<int> firstWinningNumberOccurence = new List<int>();
+            List<int> lastWinningNumberOccurence = new List<int>();
             List<int> drawsTotalDigits = new List<int>();
             List<int> firstWinningNumbers = new List<int>();
 
             // Ten buckets, one for each last digit 0–9 of a drawn number.
             for (int k = 0; k < 10; k++)
             {
-                firstWinningNumberOccurence.Add(0);
+                lastWinningNumberOccurence.Add(0);
                 drawsTotalMax.Add(0);
                 drawsTotalDigits.Add(0);
                 firstWinningNumbers.Add(0);
@@ -575,7 +575,7 @@ namespace KinoStats
                     int currentDrawOdd = 0;
 
                     // Only the digit counts are reset for each draw. The positions in
-                    // firstWinningNumberOccurence carry over from earlier draws until they are
+                    // lastWinningNumberOccurence carry over from earlier draws until they are
                     // overwritten.
                     for (int j = 0; j < 10; j++)
                     {
@@ -594,16 +594,16 @@ namespace KinoStats
                         // digit in this draw.
                         switch (jsonResult.content[drawsNumber].winningNumbers.list[i] % 10)
                         {
-                            case 0: drawsTotalMax[0]++; firstWinningNumberOccurence[0] = i; break;
-                            case 1: drawsTotalMax[1]++; firstWinningNumberOccurence[1] = i; break;
-                            case 2: drawsTotalMax[2]++; firstWinningNumberOccurence[2] = i; break;
-                            case 3: drawsTotalMax[3]++; firstWinningNumberOccurence[3] = i; break;
-                            case 4: drawsTotalMax[4]++; firstWinningNumberOccurence[4] = i; break;
-                            case 5: drawsTotalMax[5]++; firstWinningNumberOccurence[5] = i; break;
-                            case 6: drawsTotalMax[6]++; firstWinningNumberOccurence[6] = i; break;
-                            case 7: drawsTotalMax[7]++; firstWinningNumberOccurence[7] = i; break;
-                            case 8: drawsTotalMax[8]++; firstWinningNumberOccurence[8] = i; break;
-                            case 9: drawsTotalMax[9]++; firstWinningNumberOccurence[9] = i; break;
+                            case 0: drawsTotalMax[0]++; lastWinningNumberOccurence[0] = i; break;
+                            case 1: drawsTotalMax[1]++; lastWinningNumberOccurence[1] = i; break;
+                            case 2: drawsTotalMax[2]++; lastWinningNumberOccurence[2] = i; break;
+                            case 3: drawsTotalMax[3]++; lastWinningNumberOccurence[3] = i; break;
+                            case 4: drawsTotalMax[4]++; lastWinningNumberOccurence[4] = i; break;
+                            case 5: drawsTotalMax[5]++; lastWinningNumberOccurence[5] = i; break;
+                            case 6: drawsTotalMax[6]++; lastWinningNumberOccurence[6] = i; break;
+                            case 7: drawsTotalMax[7]++; lastWinningNumberOccurence[7] = i; break;
+                            case 8: drawsTotalMax[8]++; lastWinningNumberOccurence[8] = i; break;
+                            case 9: drawsTotalMax[9]++; lastWinningNumberOccurence[9] = i; break;
                             default: break;
                         }
                     }
@@ -611,7 +611,7 @@ namespace KinoStats
                     // may replace it with another digit that ties on count.
                     short maxTotal = (short)drawsTotalMax.Max();
                     int topItem = drawsTotalMax.IndexOf(maxTotal);
-                    short firstOccurence = (short)firstWinningNumberOccurence[topItem];
+                    short firstOccurence = (short)lastWinningNumberOccurence[topItem];
 
                     // Among the digits that share the top count, the one with the smallest stored
                     // position wins. Ties on position keep the earlier choice.
@@ -619,10 +619,9 @@ namespace KinoStats
                     {
                         if (drawsTotalMax[j] == maxTotal)
                         {
-                            int storedOccurence = firstOccurence;
-                            int currentOccurence = firstWinningNumberOccurence[j];
+                            int currentOccurence = lastWinningNumberOccurence[j];
 
-                            if (currentOccurence < storedOccurence)
+                            if (currentOccurence < firstOccurence)
                             {
                                 topItem = j;
                                 firstOccurence = (short)currentOccurence;
