@@ -127,7 +127,7 @@ namespace KinoStats
             ShowPropabilityNumberToPlaySpinner.Adapter = adapter;
 
             var builder = new AndroidX.AppCompat.App.AlertDialog.Builder(Activity, Resource.Style.AlertDialogStyle);
-            builder.SetTitle(GetString(Resource.String.calculationTitle).ToString());
+            builder.SetTitle(GetString(Resource.String.calculationTitle));
             builder.SetIcon(Resource.Mipmap.ic_launcher);
             builder.SetView(viewInflated);
             builder.SetCancelable(true);
@@ -160,7 +160,7 @@ namespace KinoStats
 
         public void ShowUserGuideDialog()
         {
-            var inflater = LayoutInflater.Inflate(Resource.Layout.UserGuideDialog, null);
+            var viewInflated = LayoutInflater.Inflate(Resource.Layout.UserGuideDialog, null);
 
             Drawable drawableInfoButton = AppCompatResources.GetDrawable(Activity, Resource.Drawable.infobutton);
             Drawable drawableMoreButton = AppCompatResources.GetDrawable(Activity, Resource.Drawable.ic_more_vert_black_24dp);
@@ -170,7 +170,7 @@ namespace KinoStats
             DrawableCompat.SetTint(drawableMoreButton, (int)Color.White);
             DrawableCompat.SetTint(drawableInfoButton, (int)Color.White);
 
-            TextView TextViewUserGuideDialog = inflater.FindViewById<TextView>(Resource.Id.TextViewUserGuideDialog);
+            TextView TextViewUserGuideDialog = viewInflated.FindViewById<TextView>(Resource.Id.TextViewUserGuideDialog);
             ImageSpan imageSpan = new ImageSpan(drawableInfoButton, SpanAlign.Baseline);
             SpannableString spannable = new SpannableString(TextViewUserGuideDialog.Text);
             // Replaces the last character of the text with the icon. The text must be at least one
@@ -181,7 +181,7 @@ namespace KinoStats
             var builder = new AndroidX.AppCompat.App.AlertDialog.Builder(Activity, Resource.Style.AlertDialogStyle);
             builder.SetTitle(GetString(Resource.String.UserGuide));
             builder.SetIcon(drawableMoreButton);
-            builder.SetView(inflater);
+            builder.SetView(viewInflated);
             builder.SetPositiveButton(GetString(Android.Resource.String.Ok), (s, ex) => { });
             builder.Show();
         }
@@ -265,9 +265,7 @@ namespace KinoStats
 
             // Spinner positions are 0-based and counts are 1-based, so both get + 1. Position 5 on
             // the played spinner means six numbers.
-            var result = CalculateProbabilityOfDrawNumbersFromAllNumbers(SelectWinningDrawNumberForPropabilityPosition + 1, SelectDrawNumberForPropabilityPosition + 1);
-
-            ShowPropabilityResultTextView.Text = result;
+            ShowPropabilityResultTextView.Text = CalculateProbabilityOfDrawNumbersFromAllNumbers(SelectWinningDrawNumberForPropabilityPosition + 1, SelectDrawNumberForPropabilityPosition + 1);
         }
 
         static string CalculateProbabilityOfDrawNumbersFromAllNumbers(double drawNumbers, double allNumbers)

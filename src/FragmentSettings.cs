@@ -521,8 +521,6 @@ namespace KinoStats
             }
             if (view is ViewGroup viewGroup)
             {
-                viewGroup = (ViewGroup)view;
-
                 for (int x = 0; x < viewGroup.ChildCount; x++)
                 {
                     EnableOrDisableView(viewGroup.GetChildAt(x), enabled);
@@ -754,9 +752,7 @@ namespace KinoStats
             if (userInput != null)
             {
                 var inputMethodManager = (Android.Views.InputMethods.InputMethodManager)Activity.GetSystemService(Android.Content.Context.InputMethodService);
-                var view = userInput;
-                // 0 passes no extra hide flags.
-                inputMethodManager.HideSoftInputFromWindow(view.WindowToken, 0);
+                inputMethodManager.HideSoftInputFromWindow(userInput.WindowToken, Android.Views.InputMethods.HideSoftInputFlags.None);
             }
         }
     }
