@@ -26,7 +26,7 @@ namespace KinoStats
     [Activity(Theme = "@style/AppTheme.NoActionBar")]
     public class FragmentColumnsNumCount : AndroidX.Fragment.App.Fragment
     {
-        private int NOTIFICATION = 2131689672;
+        private int NOTIFICATION = Resource.String.Local_service_notification_identifier;
 
         private ProgressDialog progressDialog;
 
@@ -176,12 +176,12 @@ namespace KinoStats
         private void UpdateHistoryList(string result)
         {
             HistoryList = HistoryList.Prepend(result).ToList();
-            Activity.RunOnUiThread(new Action(() =>
+            Activity.RunOnUiThread(() =>
             {
                 HistoryListViewAdapter = new HistoryListViewAdapter(Activity, HistoryList);
                 HistoryListView.Adapter = HistoryListViewAdapter;
                 HistoryListViewAdapter.NotifyDataSetChanged();
-            }));
+            });
         }
 
         /// <summary>
@@ -189,13 +189,13 @@ namespace KinoStats
         /// </summary>
         private void ClearHistoryList()
         {
-            Activity.RunOnUiThread(new Action(() =>
+            Activity.RunOnUiThread(() =>
             {
                 HistoryList.Clear();
                 HistoryListViewAdapter = new HistoryListViewAdapter(Activity, HistoryList);
                 HistoryListView.Adapter = HistoryListViewAdapter;
                 HistoryListViewAdapter.NotifyDataSetChanged();
-            }));
+            });
         }
 
         /// <summary>
@@ -319,10 +319,10 @@ namespace KinoStats
         {
             // Builds six labels for 3 to 8 appearances; the list position is what the search and
             // the heading both offset by 3.
-            List<string> dates = new List<int>(Enumerable.Range(3, 6)).Select(n => n.ToString(CultureInfo.InvariantCulture) + " " + GetString(Resource.String.appearances)).ToList();
+            List<string> appearanceLabels = Enumerable.Range(3, 6).Select(n => n.ToString(CultureInfo.InvariantCulture) + " " + GetString(Resource.String.appearances)).ToList();
 
-            ShowColumnsPerNumbersSpinner.ItemSelected += new EventHandler<AdapterView.ItemSelectedEventArgs>(ShowColumnsPerNumbersSpinner_ItemSelected);
-            var adapter = new ArrayAdapter(Activity, Android.Resource.Layout.SimpleSpinnerItem, dates);
+            ShowColumnsPerNumbersSpinner.ItemSelected += ShowColumnsPerNumbersSpinner_ItemSelected;
+            var adapter = new ArrayAdapter(Activity, Android.Resource.Layout.SimpleSpinnerItem, appearanceLabels);
             adapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
             ShowColumnsPerNumbersSpinner.Adapter = adapter;
             // Restores the saved position, 2 by default, which is 5 appearances; setting it may
@@ -365,12 +365,12 @@ namespace KinoStats
 
         private void UpdateHistory(string resultMessage)
         {
-            Activity.RunOnUiThread(new Action(() =>
+            Activity.RunOnUiThread(() =>
             {
                 // New results go on top, separated from older ones by a blank line.
                 HistoryTextViewHTML = resultMessage + DisplayFunctions.NextLine() + DisplayFunctions.NextLine() + HistoryTextViewHTML;
                 HistoryTextView.SetText(HtmlCompat.FromHtml(HistoryTextViewHTML, HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
-            }));
+            });
         }
 
         private void LoadHistory()
@@ -392,12 +392,12 @@ namespace KinoStats
 
         private void ShowInstructions()
         {
-            View registerDialogView = base.LayoutInflater.Inflate(Resource.Layout.instructions, null);
-            TextView UnluckyTextView = registerDialogView.FindViewById<TextView>(Resource.Id.InstructionsTextView);
-            TextView HistoryTextView = registerDialogView.FindViewById<TextView>(Resource.Id.HistoryTextView);
+            View instructionsView = base.LayoutInflater.Inflate(Resource.Layout.instructions, null);
+            TextView instructionsTextView = instructionsView.FindViewById<TextView>(Resource.Id.InstructionsTextView);
+            TextView HistoryTextView = instructionsView.FindViewById<TextView>(Resource.Id.HistoryTextView);
 
             string functionality = DisplayFunctions.GetFeatureHtmlDescription(GetString(Resource.String.columnsnumcount_title), GetString(Resource.String.columnsnumcount_instructions), true);
-            UnluckyTextView.SetText(HtmlCompat.FromHtml(functionality, HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
+            instructionsTextView.SetText(HtmlCompat.FromHtml(functionality, HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
 
             List<KinoStats.Helpers.Message> messages = new List<KinoStats.Helpers.Message>
             {
@@ -407,11 +407,11 @@ namespace KinoStats
             instructions += DisplayFunctions.GetHtmlText(messages) + DisplayFunctions.GetHistoryHtmlDescription();
             HistoryTextView.SetText(HtmlCompat.FromHtml(instructions, HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
 
-            TextView myMsg = DisplayFunctions.GetHTMLTitle(new TextView(Activity), GetString(Resource.String.InstructionsTab), (int)Resources.GetDimension(Resource.Dimension.abc_dialog_title_divider_material), GravityFlags.Center, Android.Graphics.Color.White);
+            TextView titleView = DisplayFunctions.GetHTMLTitle(new TextView(Activity), GetString(Resource.String.InstructionsTab), (int)Resources.GetDimension(Resource.Dimension.abc_dialog_title_divider_material), GravityFlags.Center, Android.Graphics.Color.White);
             
             AlertDialog.Builder builder = new AlertDialog.Builder(Activity, Resource.Style.MyAlertDialog);
-            builder.SetCustomTitle(myMsg);            
-            builder.SetView(registerDialogView);            
+            builder.SetCustomTitle(titleView);            
+            builder.SetView(instructionsView);            
             builder.SetPositiveButton(Android.Resource.String.Ok, delegate { });
             builder.Show();
         }
@@ -434,8 +434,8 @@ namespace KinoStats
                 dateButton.Text = DateFunctions.ConvertDateToGreekString(dateSelected);
             });
 
-            AndroidX.Fragment.App.FragmentManager transaction = Activity.SupportFragmentManager;
-            newFragment.Show(transaction, FragmentDateFromPicker.TAG);
+            AndroidX.Fragment.App.FragmentManager fragmentManager = Activity.SupportFragmentManager;
+            newFragment.Show(fragmentManager, FragmentDateFromPicker.TAG);
         }
 
         private void SelectDateTo(Button dateButton)
@@ -446,8 +446,8 @@ namespace KinoStats
                 dateButton.Text = DateFunctions.ConvertDateToGreekString(dateSelected);
             });
 
-            AndroidX.Fragment.App.FragmentManager transaction = Activity.SupportFragmentManager;
-            newFragment.Show(transaction, FragmentDateToPicker.TAG);
+            AndroidX.Fragment.App.FragmentManager fragmentManager = Activity.SupportFragmentManager;
+            newFragment.Show(fragmentManager, FragmentDateToPicker.TAG);
         }
 
         public async Task<List<ColumnsNumCountsResult>> ShowColumnsAsync(int showDrawsWithAtLeastColumns, DateTime dateFrom, DateTime dateTo, System.Threading.CancellationToken ct)
@@ -536,11 +536,11 @@ namespace KinoStats
                 }
                 // Each date is fetched and parsed separately, so a search over N days makes N
                 // requests, one after another.
-                RootObject r = JsonConvert.DeserializeObject<RootObject>(requestResult);
+                RootObject rootObject = JsonConvert.DeserializeObject<RootObject>(requestResult);
 
-                for (int pos = 0; pos < r.content.Count; pos++)
+                for (int pos = 0; pos < rootObject.content.Count; pos++)
                 {
-                    string timestr = DisplayFunctions.ConvertUnixTimeToStringTime(r.content[pos].drawTime);
+                    string timestr = DisplayFunctions.ConvertUnixTimeToStringTime(rootObject.content[pos].drawTime);
 
                     int numOdd = 0;
 
@@ -550,12 +550,12 @@ namespace KinoStats
                     {
                         ColumnCounter[cnt] = 0;
                     }
-                    for (int numbersPos = 0; numbersPos < r.content[pos].winningNumbers.list.Count; numbersPos++)
+                    for (int numbersPos = 0; numbersPos < rootObject.content[pos].winningNumbers.list.Count; numbersPos++)
                     {
                         // The column is the last digit of the number, 0 to 9, which indexes
                         // ColumnCounter directly; for example 47 falls in column 7 and 30 in
                         // column 0.
-                        int currentColumn = r.content[pos].winningNumbers.list[numbersPos] % 10; //always less than 10
+                        int currentColumn = rootObject.content[pos].winningNumbers.list[numbersPos] % 10; //always less than 10
 
                         switch (currentColumn)
                         {
@@ -601,7 +601,7 @@ namespace KinoStats
                                 break;
                         }
                         
-                        if (DisplayFunctions.IsOdd(r.content[pos].winningNumbers.list[numbersPos]))
+                        if (DisplayFunctions.IsOdd(rootObject.content[pos].winningNumbers.list[numbersPos]))
                         {
                             numOdd++;
                         }
@@ -609,19 +609,19 @@ namespace KinoStats
 
                     // Runs in a second pass because a column's count is only final after every
                     // number of the draw has been seen.
-                    for (int numbersPos = 0; numbersPos < r.content[pos].winningNumbers.list.Count; numbersPos++)
+                    for (int numbersPos = 0; numbersPos < rootObject.content[pos].winningNumbers.list.Count; numbersPos++)
                     {
                         // Spinner position p means "at least p + 3" numbers in one column:
                         // position 0 is 3, position 2 (the stored default) is 5, position 5 is 8,
                         // matching the labels built in SetShowColumnsPerNumbersSpinner. With 20
                         // numbers in a draw, a column reaching 6 means 6 of them end in the same
                         // digit.
-                        if (ColumnCounter[r.content[pos].winningNumbers.list[numbersPos] % 10] >= showDrawsWithAtLeastColumns + 3)
+                        if (ColumnCounter[rootObject.content[pos].winningNumbers.list[numbersPos] % 10] >= showDrawsWithAtLeastColumns + 3)
                         {
                             
                             ColumnsNumCountsResult currentColumnsNumCountsResult = new ColumnsNumCountsResult
                             {
-                                Column = r.content[pos].winningNumbers.sidebets.winningColumn,
+                                Column = rootObject.content[pos].winningNumbers.sidebets.winningColumn,
                                 Time = timestr,
                                 Date = datesSelectedList[datesPos]
                             };
@@ -641,9 +641,9 @@ namespace KinoStats
                             // recorded; column 10 is compared against digit 0, so 10, 20, ..., 70
                             // belong to column 10. A draw can thus be listed with an empty
                             // WinningNumbers list when the crowded column is not the winning one.
-                            if (currentColumnsNumCountsResult.Column == r.content[pos].winningNumbers.list[numbersPos] % 10 || (currentColumnsNumCountsResult.Column == 10 && r.content[pos].winningNumbers.list[numbersPos] % 10 == 0)) //user 0 as a column 10
+                            if (currentColumnsNumCountsResult.Column == rootObject.content[pos].winningNumbers.list[numbersPos] % 10 || (currentColumnsNumCountsResult.Column == 10 && rootObject.content[pos].winningNumbers.list[numbersPos] % 10 == 0)) //user 0 as a column 10
                             {
-                                ColumnsNumCountsResults[currentIndex].WinningNumbers.Add(r.content[pos].winningNumbers.list[numbersPos]);
+                                ColumnsNumCountsResults[currentIndex].WinningNumbers.Add(rootObject.content[pos].winningNumbers.list[numbersPos]);
                             }
                         }
                     }                    

@@ -3,6 +3,7 @@ using Android.OS;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Text;
+using Google.Android.Material.Snackbar;
 using KinoStats.Helpers;
 using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
@@ -27,12 +28,11 @@ namespace KinoStats
         {
             get
             {
-                int selection = Preferences.Get("DrawDelay", -1);
-                return selection;
+                return Preferences.Get("DrawDelay", -1);
             }
             set
             {
-                Preferences.Set("DrawDelay", (int)value + 1);
+                Preferences.Set("DrawDelay", value + 1);
             }
         }
 
@@ -44,12 +44,11 @@ namespace KinoStats
         {
             get
             {
-                int selection = Preferences.Get("OddEvenDelay", -1);
-                return selection;
+                return Preferences.Get("OddEvenDelay", -1);
             }
             set
             {
-                Preferences.Set("OddEvenDelay", (int)value + 1);
+                Preferences.Set("OddEvenDelay", value + 1);
             }
         }
 
@@ -58,8 +57,7 @@ namespace KinoStats
             get
             {
                 // When nothing has been stored, the id defaults to "Notification".
-                string notificationsID = Preferences.Get("NotificationID", "Notification");
-                return notificationsID;
+                return Preferences.Get("NotificationID", "Notification");
             }
             set => Preferences.Set("NotificationID", value);
         }
@@ -68,8 +66,7 @@ namespace KinoStats
         {
             get
             {
-                string storedHistory = Preferences.Get("OddEvenNotificatiosHistory", string.Empty);
-                return storedHistory;
+                return Preferences.Get("OddEvenNotificatiosHistory", string.Empty);
             }
             set => Preferences.Set("OddEvenNotificatiosHistory", value);
         }
@@ -77,8 +74,7 @@ namespace KinoStats
         {
             get
             {
-                var storedDatesList = Preferences.Get("StoredDatesList", string.Empty);
-                return storedDatesList;
+                return Preferences.Get("StoredDatesList", string.Empty);
             }
             set => Preferences.Set("StoredDatesList", value);
         }
@@ -207,11 +203,11 @@ namespace KinoStats
         private void SetDrawsDelaysSpinner()
         {
             // Position p shows the value p + 1, so the 80 positions cover delays 1 to 80.
-            List<int> lista = Enumerable.Range(1, 80).ToList();
+            List<int> delays = Enumerable.Range(1, 80).ToList();
             // The handler is attached before SetSelection, so restoring the selection also fires
             // it and writes the same value back to preferences.
             DrawsDelaysSpinner.ItemSelected += DrawsDelaysSpinner_ItemSelected;
-            var adapter = new ArrayAdapter(this.Activity, Android.Resource.Layout.SimpleSpinnerItem, lista);
+            var adapter = new ArrayAdapter(this.Activity, Android.Resource.Layout.SimpleSpinnerItem, delays);
             adapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
             DrawsDelaysSpinner.Adapter = adapter;
             // The saved value is position plus one, so one is subtracted to get back the position.
@@ -228,9 +224,9 @@ namespace KinoStats
         }
         private void SetOddEvenDelaysSpinner()
         {
-            List<int> lista = Enumerable.Range(1, 80).ToList();
+            List<int> delays = Enumerable.Range(1, 80).ToList();
             OddEvenDelaysSpinner.ItemSelected += OddEvenDelaysSpinner_ItemSelected;
-            var adapter = new ArrayAdapter(this.Activity, Android.Resource.Layout.SimpleSpinnerItem, lista);
+            var adapter = new ArrayAdapter(this.Activity, Android.Resource.Layout.SimpleSpinnerItem, delays);
             adapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
             OddEvenDelaysSpinner.Adapter = adapter;
             if (OddEvenDelaysSpinnerSelection != -1)
@@ -274,7 +270,7 @@ namespace KinoStats
             }
             else
             {
-                ((MainActivity)Activity).DisplaySnackBarMessage(GetString(Resource.String.wait_draw_results_alert_text), -2);
+                ((MainActivity)Activity).DisplaySnackBarMessage(GetString(Resource.String.wait_draw_results_alert_text), Snackbar.LengthIndefinite);
             }
         }
 
@@ -313,7 +309,7 @@ namespace KinoStats
         {
             List<int> odddraws, evendraws, drawdraws;
             List<string> oddhistory, evenhistory, drawhistory;
-            List<int> oddbasket, oddbasket2;
+            List<int> lastDigitCounts, lastDigitPositions;
             List<List<string>> alldates;
             List<int> oddLevel, evenLevel;
 
@@ -326,7 +322,7 @@ namespace KinoStats
             {
                 url = GetDrawsFunctions.GetKinoUrl(KinoUrl, dates[LotteryFromSpinnerPosition], dates[LotteryFromSpinnerPosition], KinoParams);
                 var json = await GetDrawsFunctions.GetDraws(url, dates[LotteryFromSpinnerPosition]);
-                var getsjson = JsonConvert.DeserializeObject<Helpers.RestGR.RootObject>(json);
+                var rootObject = JsonConvert.DeserializeObject<Helpers.RestGR.RootObject>(json);
                 int numDrawsOdd, numDrawsEven, numDrawsDraw, delayOdd, delayEven, delayDraw;
                 numDrawsOdd = 0;
                 numDrawsEven = 0;
@@ -341,16 +337,16 @@ namespace KinoStats
                 oddLevel = new List<int>();
                 evenLevel = new List<int>();
                 alldates = new List<List<string>>();
-                oddbasket = new List<int>();
-                oddbasket2 = new List<int>();
+                lastDigitCounts = new List<int>();
+                lastDigitPositions = new List<int>();
                 int
-                    fall, oddevenregion;
-                for (fall = 0; fall < 10; fall++)
+                    i, oddevenregion;
+                for (i = 0; i < 10; i++)
                 {
                     evenLevel.Add(0);
-                    oddbasket.Add(0);
+                    lastDigitCounts.Add(0);
                     oddLevel.Add(0);
-                    oddbasket2.Add(0);
+                    lastDigitPositions.Add(0);
                 }
                 DayResults = string.Empty;
                 TextResult = string.Empty;
@@ -360,7 +356,7 @@ namespace KinoStats
                 // The buckets are indexed by delay, so delays from 0 to 70 have a slot. Any
                 // exception in the try block is reported and ends the method with the error
                 // message.
-                for (fall = 0; fall < 71; fall++)
+                for (i = 0; i < 71; i++)
                 {
                     odddraws.Add(0);
                     evendraws.Add(0);
@@ -369,78 +365,78 @@ namespace KinoStats
                     evenhistory.Add(string.Empty);
                     drawhistory.Add(string.Empty);
                 }
-                int draws, res;
-                for (draws = 0; draws < getsjson.content.Count; draws++)
+                int drawIndex, numberIndex;
+                for (drawIndex = 0; drawIndex < rootObject.content.Count; drawIndex++)
                 {
-                    int rem = 0;
-                    // The per-digit counts start again for every draw. oddbasket2 is never reset,
-                    // so each slot keeps the last index that had that final digit, even across
-                    // draws.
+                    int oddCount = 0;
+                    // The per-digit counts start again for every draw. lastDigitPositions is never
+                    // reset, so each slot keeps the last index that had that final digit, even
+                    // across draws.
                     for (int q = 0; q < 10; q++)
                     {
-                        oddbasket[q] = 0;
+                        lastDigitCounts[q] = 0;
                     }
-                    for (res = 0; res < getsjson.content[draws].winningNumbers.list.Count; res++)
+                    for (numberIndex = 0; numberIndex < rootObject.content[drawIndex].winningNumbers.list.Count; numberIndex++)
                     {
                         // The draws are grouped by the last decimal digit of each winning number.
-                        int lastDigit = getsjson.content[draws].winningNumbers.list[res] % 10;
+                        int lastDigit = rootObject.content[drawIndex].winningNumbers.list[numberIndex] % 10;
                         switch (lastDigit)
                         {
                             case 0:
-                                oddbasket[0]++;
-                                oddbasket2[0] = res;
+                                lastDigitCounts[0]++;
+                                lastDigitPositions[0] = numberIndex;
                                 break;
                             case 1:
-                                oddbasket[1]++;
-                                oddbasket2[1] = res;
+                                lastDigitCounts[1]++;
+                                lastDigitPositions[1] = numberIndex;
                                 break;
                             case 2:
-                                oddbasket[2]++;
-                                oddbasket2[2] = res;
+                                lastDigitCounts[2]++;
+                                lastDigitPositions[2] = numberIndex;
                                 break;
                             case 3:
-                                oddbasket[3]++;
-                                oddbasket2[3] = res;
+                                lastDigitCounts[3]++;
+                                lastDigitPositions[3] = numberIndex;
                                 break;
                             case 4:
-                                oddbasket[4]++;
-                                oddbasket2[4] = res;
+                                lastDigitCounts[4]++;
+                                lastDigitPositions[4] = numberIndex;
                                 break;
                             case 5:
-                                oddbasket[5]++;
-                                oddbasket2[5] = res;
+                                lastDigitCounts[5]++;
+                                lastDigitPositions[5] = numberIndex;
                                 break;
                             case 6:
-                                oddbasket[6]++;
-                                oddbasket2[6] = res;
+                                lastDigitCounts[6]++;
+                                lastDigitPositions[6] = numberIndex;
                                 break;
                             case 7:
-                                oddbasket[7]++;
-                                oddbasket2[7] = res;
+                                lastDigitCounts[7]++;
+                                lastDigitPositions[7] = numberIndex;
                                 break;
                             case 8:
-                                oddbasket[8]++;
-                                oddbasket2[8] = res;
+                                lastDigitCounts[8]++;
+                                lastDigitPositions[8] = numberIndex;
                                 break;
                             case 9:
-                                oddbasket[9]++;
-                                oddbasket2[9] = res;
+                                lastDigitCounts[9]++;
+                                lastDigitPositions[9] = numberIndex;
                                 break;
                         }
 
-                        if (DisplayFunctions.IsOdd(getsjson.content[draws].winningNumbers.list[res])) //odd
+                        if (DisplayFunctions.IsOdd(rootObject.content[drawIndex].winningNumbers.list[numberIndex])) //odd
                         {
-                            rem++;
+                            oddCount++;
                         }
                     }
                     // A draw counts as odd when more than 10 of its winning numbers are odd, as a
                     // tie at exactly 10, and as even otherwise.
-                    if (rem > 10) //odd
+                    if (oddCount > 10) //odd
                     {
                         oddevenregion = -1;
                         numDrawsOdd++;
                     }
-                    else if (rem == 10) //ισοπαλία
+                    else if (oddCount == 10) //ισοπαλία
                     {
                         oddevenregion = 0;
                         numDrawsDraw++;
@@ -463,13 +459,13 @@ namespace KinoStats
                         {
                             odddraws[delayOdd]++;
                             // The draw time is the first draw time plus five minutes per draw
-                            // index. Example: draws = 3 gives the first draw time plus 15 minutes.
-                            oddhistory[delayOdd] += "(" + FirstDrawTime.AddMinutes(draws * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + "),";
+                            // index. Example: drawIndex = 3 gives the first draw time plus 15 minutes.
+                            oddhistory[delayOdd] += "(" + FirstDrawTime.AddMinutes(drawIndex * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + "),";
                         }
                         else if (delayOdd > 0)
                         {
                             odddraws[delayOdd]++;
-                            oddhistory[delayOdd] += "(" + FirstDrawTime.AddMinutes(draws * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + "),";
+                            oddhistory[delayOdd] += "(" + FirstDrawTime.AddMinutes(drawIndex * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + "),";
                             delayOdd = 0;
                         }
                         delayEven++;
@@ -480,12 +476,12 @@ namespace KinoStats
                         if (delayDraw == 0)
                         {
                             drawdraws[delayDraw]++;
-                            drawhistory[delayDraw] += "(" + FirstDrawTime.AddMinutes(draws * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + "),";
+                            drawhistory[delayDraw] += "(" + FirstDrawTime.AddMinutes(drawIndex * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + "),";
                         }
                         else if (delayDraw > 0)
                         {
                             drawdraws[delayDraw]++;
-                            drawhistory[delayDraw] += "(" + FirstDrawTime.AddMinutes(draws * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + "),";
+                            drawhistory[delayDraw] += "(" + FirstDrawTime.AddMinutes(drawIndex * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + "),";
                             delayDraw = 0;
                         }
 
@@ -497,12 +493,12 @@ namespace KinoStats
                         if (delayEven == 0)
                         {
                             evendraws[delayEven]++;
-                            evenhistory[delayEven] += "(" + FirstDrawTime.AddMinutes(draws * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + "),";
+                            evenhistory[delayEven] += "(" + FirstDrawTime.AddMinutes(drawIndex * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + "),";
                         }
                         else if (delayEven > 0)
                         {
                             evendraws[delayEven]++;
-                            evenhistory[delayEven] += "(" + FirstDrawTime.AddMinutes(draws * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + "),";
+                            evenhistory[delayEven] += "(" + FirstDrawTime.AddMinutes(drawIndex * 5).ToString("HH:mm", CultureInfo.InvariantCulture) + "),";
                             delayEven = 0;
                         }
                         delayOdd++;
@@ -514,7 +510,7 @@ namespace KinoStats
 
                 // Only the outcomes whose checkbox is ticked are reported, and only delays that
                 // occurred at least once are listed, each with its draw times.
-                if (((CheckBox)OddCheckBox).Checked)
+                if (OddCheckBox.Checked)
                 {
                     TextResult += "- Μονά - (" + numDrawsOdd.ToString() + "):\n";
                     for (int o = 0; o < odddraws.Count; o++)
@@ -536,7 +532,7 @@ namespace KinoStats
                         }
                     }
                 }
-                if (((CheckBox)EvenCheckBox).Checked)
+                if (EvenCheckBox.Checked)
                 {
                     TextResult += "- Ζυγά - (" + numDrawsEven.ToString() + "):\n";
                     for (int o = 0; o < evendraws.Count; o++)
@@ -556,7 +552,7 @@ namespace KinoStats
                         }
                     }
                 }
-                if (((CheckBox)DrawCheckBox).Checked)
+                if (DrawCheckBox.Checked)
                 {
                     TextResult += "- Ισοπαλία - (" + numDrawsDraw.ToString() + "):\n";
                     for (int o = 0; o < drawdraws.Count; o++)
@@ -607,7 +603,7 @@ namespace KinoStats
         {
             Android.Views.View view = LayoutInflater.Inflate(Resource.Layout.FragmentNotifications_operation_help_layout, null);
             TextView result_instructions = view.FindViewById<TextView>(Resource.Id.notifications_result_instructions_text);
-            TextView history_instructions = (TextView)view.FindViewById<TextView>(Resource.Id.notifications_history_instructions_text);
+            TextView history_instructions = view.FindViewById<TextView>(Resource.Id.notifications_history_instructions_text);
             LinearLayout details = view.FindViewById<LinearLayout>(Resource.Id.linearlayout_notifications_help);
             // The purchase block is shown only to users without the purchase; for everyone else it
             // is removed from the help layout.
@@ -693,8 +689,8 @@ namespace KinoStats
                 dateButton.Text = DateFunctions.ConvertDateToGreekString(dateSelected);
 
             });
-            AndroidX.Fragment.App.FragmentManager transaction = Activity.SupportFragmentManager;
-            fragment.Show(transaction, FragmentDateFromPicker.TAG);
+            AndroidX.Fragment.App.FragmentManager fragmentManager = Activity.SupportFragmentManager;
+            fragment.Show(fragmentManager, FragmentDateFromPicker.TAG);
         }
 
 
