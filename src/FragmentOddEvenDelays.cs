@@ -144,10 +144,10 @@ namespace KinoStats
             DrawCheckBox.Click += (object sender, EventArgs e) => CheckSelectedOptions(DrawCheckBox);
             ShowInstructionsImageButton.Click += (object sender, EventArgs e) => ShowInstructions();
             DateFromButton.Click += (object sender, EventArgs e) => SelectDateFrom(DateFromButton);
-            ClearHistoryButton.Click += (object a, EventArgs b) => PromptClearHistory();
+            ClearHistoryButton.Click += (object sender, EventArgs e) => PromptClearHistory();
             // ClearSwitch is read at click time, so toggling it during a running search does not
             // affect that search.
-            ShowDelaysButton.Click += async (object a, EventArgs b) => await ShowDelaysAsync(ClearSwitch.Checked).ConfigureAwait(false);
+            ShowDelaysButton.Click += async (object sender, EventArgs e) => await ShowDelaysAsync(ClearSwitch.Checked).ConfigureAwait(false);
 
             return view;
         }
@@ -204,12 +204,12 @@ namespace KinoStats
             {
                 try
                 {
-                    string TempResult = await OddEvenDelaysAsync(ApplicationState.DateFrom, OddCheckBox.Checked, EvenCheckBox.Checked, DrawCheckBox.Checked, ApplicationState.GetCancellationToken()).ConfigureAwait(false);
-                    if (!String.IsNullOrEmpty(TempResult))
+                    string delaysText = await OddEvenDelaysAsync(ApplicationState.DateFrom, OddCheckBox.Checked, EvenCheckBox.Checked, DrawCheckBox.Checked, ApplicationState.GetCancellationToken()).ConfigureAwait(false);
+                    if (!String.IsNullOrEmpty(delaysText))
                     {
                         // The same date is passed as both ends of the range because a search
                         // always covers exactly one day.
-                        string SearchResult = BoldText(GetString(Resource.String.delays_for)) + ConvertDateRangeToGreekString(ApplicationState.DateFrom, ApplicationState.DateFrom, GetString(Resource.String.date_format_quality)) + NextLine() + TempResult;
+                        string SearchResult = BoldText(GetString(Resource.String.delays_for)) + ConvertDateRangeToGreekString(ApplicationState.DateFrom, ApplicationState.DateFrom, GetString(Resource.String.date_format_quality)) + NextLine() + delaysText;
 
                         // Clearing here, before the insert, leaves the new result as the only
                         // history entry when the delete switch is on; the list the adapter shows
@@ -279,29 +279,29 @@ namespace KinoStats
             {
                 // New entries are prepended with two line breaks separating them from older ones.
                 HistoryTextViewHTML = resultMessage + NextLine() + NextLine() + HistoryTextViewHTML;
-                HistoryTextView.SetText(AndroidX.Core.Text.HtmlCompat.FromHtml(HistoryTextViewHTML, AndroidX.Core.Text.HtmlCompat.FROM_HTML_MODE_LEGACY), TextView.BufferType.Spannable);
+                HistoryTextView.SetText(AndroidX.Core.Text.HtmlCompat.FromHtml(HistoryTextViewHTML, AndroidX.Core.Text.HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
             });
         }
 
         void LoadHistory()
         {
             HistoryTextViewHTML = OddEvenDelaysHistory;
-            HistoryTextView.SetText(AndroidX.Core.Text.HtmlCompat.FromHtml(OddEvenDelaysHistory, AndroidX.Core.Text.HtmlCompat.FROM_HTML_MODE_LEGACY), TextView.BufferType.Spannable);
+            HistoryTextView.SetText(AndroidX.Core.Text.HtmlCompat.FromHtml(OddEvenDelaysHistory, AndroidX.Core.Text.HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
         }
 
         public async Task<string> OddEvenDelaysAsync(DateTime datefrom, bool showOdds, bool showEvens, bool showDraws, CancellationToken ct)
         {
-            string Daysfrom = ConvertDateToString(datefrom);
-            string TempResponce = String.Empty;
+            string date = ConvertDateToString(datefrom);
+            string resultsJson = String.Empty;
 
-            url = GetKinoUrl(KinoUrl, Daysfrom, Daysfrom, KinoParams);
+            url = GetKinoUrl(KinoUrl, date, date, KinoParams);
 
             try
             {
-                TempResponce = await GetDraws(url, Daysfrom).ConfigureAwait(false);
+                resultsJson = await GetDraws(url, date).ConfigureAwait(false);
                 // GetDraws reports a lost connection through this sentinel string rather than an
                 // exception. Returning empty makes the caller skip adding a history entry.
-                if (TempResponce == "Error_NoInternetConnection")
+                if (resultsJson == "Error_NoInternetConnection")
                 {
                     var MainActivity = (MainActivity)Activity;
                     MainActivity.ShowNoInternetConnectionSnackbarMessage();
@@ -336,7 +336,7 @@ namespace KinoStats
 
             // Parsing happens only after the cancellation check, so a cancelled search throws
             // before any work is done on the response.
-            Helpers.RestGR.RootObject myDeserializedObjList = JsonConvert.DeserializeObject<RootObject>(TempResponce);
+            Helpers.RestGR.RootObject drawResults = JsonConvert.DeserializeObject<RootObject>(resultsJson);
 
             int odds = 0, evens = 0, draws = 0, result = 0, oddanalysis = 0, evenanalysis = 0, drawanalysis = 0;
 
@@ -379,9 +379,9 @@ namespace KinoStats
                 drawdate.Add(String.Empty);
             }
 
-            for (int i = 0; i < myDeserializedObjList.content.Count; i++)
+            for (int i = 0; i < drawResults.content.Count; i++)
             {
-                string KinoTime = ConvertUnixTimeToStringTime(myDeserializedObjList.content[i].drawTime);
+                string KinoTime = ConvertUnixTimeToStringTime(drawResults.content[i].drawTime);
                 int oddnums = 0;
 
                 for (int j = 0; j < 10; j++)
@@ -389,9 +389,9 @@ namespace KinoStats
                     lastnumcounter[j] = 0;
                 }
 
-                for (int j = 0; j < myDeserializedObjList.content[i].winningNumbers.list.Count; j++)
+                for (int j = 0; j < drawResults.content[i].winningNumbers.list.Count; j++)
                 {
-                    int val = myDeserializedObjList.content[i].winningNumbers.list[j] % 10;
+                    int val = drawResults.content[i].winningNumbers.list[j] % 10;
                     switch (val)
                     {
                         case 0: lastnumcounter[0]++; lastnumdelay[0] = j; break;
@@ -406,7 +406,7 @@ namespace KinoStats
                         case 9: lastnumcounter[9]++; lastnumdelay[9] = j; break;
                     }
 
-                    if (IsOdd(myDeserializedObjList.content[i].winningNumbers.list[j])) oddnums++;
+                    if (IsOdd(drawResults.content[i].winningNumbers.list[j])) oddnums++;
                 }
 
                 if (oddnums > 10)
@@ -607,27 +607,27 @@ namespace KinoStats
 
         void ShowInstructions()
         {
-            View UnluckyView = this.LayoutInflater.Inflate(Resource.Layout.custom_oddeven_delays_instruction, null);
+            View instructionsView = this.LayoutInflater.Inflate(Resource.Layout.custom_oddeven_delays_instruction, null);
 
-            TextView descriptionTextView = UnluckyView.FindViewById<TextView>(Resource.Id.oddEvenDelays_descriptionTextView);
-            TextView instructionsTextView = UnluckyView.FindViewById<TextView>(Resource.Id.oddEvenDelays_howItWorks_TextView);
+            TextView descriptionTextView = instructionsView.FindViewById<TextView>(Resource.Id.oddEvenDelays_descriptionTextView);
+            TextView instructionsTextView = instructionsView.FindViewById<TextView>(Resource.Id.oddEvenDelays_howItWorks_TextView);
 
-            string TempDescriptionResult = GetFeatureHtmlDescription(GetString(Resource.String.explain2_oddsEvenDelays), GetString(Resource.String.explain1_oddsEvenDelays), true);
-            descriptionTextView.SetText(HtmlCompat.FromHtml(TempDescriptionResult, HtmlCompat.FROM_HTML_MODE_LEGACY), TextView.BufferType.Spannable);
+            string descriptionHtml = GetFeatureHtmlDescription(GetString(Resource.String.explain2_oddsEvenDelays), GetString(Resource.String.explain1_oddsEvenDelays), true);
+            descriptionTextView.SetText(HtmlCompat.FromHtml(descriptionHtml, HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
 
-            List<Helpers.Message> TestList = new List<Helpers.Message>();
-            TestList.Add(new Helpers.Message {
+            List<Helpers.Message> messages = new List<Helpers.Message>();
+            messages.Add(new Helpers.Message {
                 Title = GetString(Resource.String.explain4_requiredFields), Content = GetString(Resource.String.explain3_requiredFields) });
-            TestList.Add(new Helpers.Message {
+            messages.Add(new Helpers.Message {
                 Title = GetString(Resource.String.action_history), Content = GetString(Resource.String.explain_history) });
-            string TempInstructionsResult = GetHtmlText(TestList) + GetHistoryHtmlDescription();
-            instructionsTextView.SetText(HtmlCompat.FromHtml(TempInstructionsResult, HtmlCompat.FROM_HTML_MODE_LEGACY), TextView.BufferType.Spannable);
+            string instructionsHtml = GetHtmlText(messages) + GetHistoryHtmlDescription();
+            instructionsTextView.SetText(HtmlCompat.FromHtml(instructionsHtml, HtmlCompat.FromHtmlModeLegacy), TextView.BufferType.Spannable);
 
             TextView title = GetHTMLTitle(new TextView(Activity), GetString(Resource.String.title_how_it_works), (int)Resources.GetDimension(Resource.Dimension.text_size_title), GravityFlags.Center, Color.White);
 
             AlertDialog.Builder alert = new AlertDialog.Builder(Activity, Resource.Style.AlertDialogStyle);
             alert.SetCustomTitle(title);
-            alert.SetView(UnluckyView);
+            alert.SetView(instructionsView);
 
             alert.SetPositiveButton(Android.Resource.String.Ok, (s, e) => { });
             alert.Show();

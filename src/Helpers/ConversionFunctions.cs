@@ -48,15 +48,15 @@ namespace KinoStats.Helpers
             return listInt;
         }
         /// <summary>
-        /// Draw index is zero-based, so i = 0 at 08:00 becomes "1 (08:00)".
+        /// Draw index is zero-based, so drawIndex = 0 at 08:00 becomes "1 (08:00)".
         /// </summary>
-        public static string ConvertDrawToDrawNumberWithTime(DateTime hours, int i)
+        public static string ConvertDrawToDrawNumberWithTime(DateTime drawTime, int drawIndex)
         {
-            return (i + 1).ToString(CultureInfo.InvariantCulture) + " (" + hours.ToString("HH:mm", CultureInfo.InvariantCulture) + ")";
+            return (drawIndex + 1).ToString(CultureInfo.InvariantCulture) + " (" + drawTime.ToString("HH:mm", CultureInfo.InvariantCulture) + ")";
         }
-        public static string ConvertDrawToTime(DateTime hours)
+        public static string ConvertDrawToTime(DateTime drawTime)
         {
-            return hours.ToString("HH:mm", CultureInfo.InvariantCulture);
+            return drawTime.ToString("HH:mm", CultureInfo.InvariantCulture);
         }
         public static int ConvertStringNumberToInt(string stringNumber)
         {
@@ -142,12 +142,11 @@ namespace KinoStats.Helpers
         public static RestGR.RootObject RemoveUnselectedDraws(TimeSpan from, TimeSpan to, RestGR.RootObject drawResults)
         {
             // Remove draws that are NOT in the selection
-            RestGR.RootObject sortedDrawResults = drawResults;
             // Draw times are compared as local time of day, so from and to must also be local
             // times.
-            sortedDrawResults.content.RemoveAll(x => DateFunctions.ConvertUnixTimeToTimeSpan(x.drawTime) < from);
-            sortedDrawResults.content.RemoveAll(x => DateFunctions.ConvertUnixTimeToTimeSpan(x.drawTime) > to);
-            return sortedDrawResults;
+            drawResults.content.RemoveAll(x => DateFunctions.ConvertUnixTimeToTimeSpan(x.drawTime) < from);
+            drawResults.content.RemoveAll(x => DateFunctions.ConvertUnixTimeToTimeSpan(x.drawTime) > to);
+            return drawResults;
         }
         public static string ConvertTimePickerSelectionToStringTime(int hour, string minute)
         {

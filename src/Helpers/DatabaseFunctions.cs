@@ -61,8 +61,7 @@ namespace KinoStats.Helpers
         /// </summary>
         public static void SaveFeaturesClickedCount(int currentCount)
         {
-            int Count = currentCount;
-            Preferences.Set("FeaturesClicked", Count);
+            Preferences.Set("FeaturesClicked", currentCount);
         }
     }
 }

@@ -43,9 +43,9 @@ namespace KinoStats.Helpers
             }
             if (messages != null)
             {
-                foreach (string text2 in messages)
+                foreach (string message in messages)
                 {
-                    text += text2;
+                    text += message;
                     text += DisplayFunctions.NextLine();
                 }
             }
@@ -209,9 +209,9 @@ namespace KinoStats.Helpers
         /// dateFromPos and dateToPos divide by zero in double, which yields infinity or NaN rather
         /// than throwing.
         /// </summary>
-        public static string GetPercentageOfCompletion(int firstPos, int currentPost, int dateFromPos, int dateToPos)
+        public static string GetPercentageOfCompletion(int firstPos, int currentPos, int dateFromPos, int dateToPos)
         {
-            return (((double)firstPos - (double)currentPost) / ((double)dateFromPos - (double)dateToPos) * 100.0).ToString("F", CultureInfo.InvariantCulture) + "%";
+            return (((double)firstPos - currentPos) / ((double)dateFromPos - dateToPos) * 100.0).ToString("F", CultureInfo.InvariantCulture) + "%";
         }
         /// <summary>
         /// For example, 3 out of 8 gives "37.50%". The "F" format with the invariant culture always
@@ -219,7 +219,7 @@ namespace KinoStats.Helpers
         /// </summary>
         public static string GetPercentageOfCompletion(int currentPos, int maximumPos)
         {
-            return ((double)currentPos / (double)maximumPos * 100.0).ToString("F", CultureInfo.InvariantCulture) + "%";
+            return ((double)currentPos / maximumPos * 100.0).ToString("F", CultureInfo.InvariantCulture) + "%";
         }
         public static string Comma()
         {
@@ -236,12 +236,12 @@ namespace KinoStats.Helpers
             {
                 return string.Empty;
             }
-            int num = text.IndexOf(search, StringComparison.InvariantCultureIgnoreCase);
-            if (num < 0)
+            int index = text.IndexOf(search, StringComparison.InvariantCultureIgnoreCase);
+            if (index < 0)
             {
                 return text;
             }
-            return text.Substring(0, num) + replace + text.Substring(num + search.Length);
+            return text.Substring(0, index) + replace + text.Substring(index + search.Length);
         }
         /// <summary>
         /// Hides the end-date controls while the daily search switch is on and shows them when it
@@ -429,7 +429,7 @@ namespace KinoStats.Helpers
         public static List<string> GetDrawsSelectionList()
         {
             List<string> list = new List<string>();
-            for (int i = 1; i <= 192; i++)
+            for (int i = 1; i <= (int)DailyDrawsEnum.AllDraws; i++)
             {
                 list.Add(i.ToString(CultureInfo.InvariantCulture));
             }
@@ -458,22 +458,22 @@ namespace KinoStats.Helpers
             // The loop is capped at the list length, so a totalBets larger than the list never
             // reads past its end. In that case the winning index is never reached and the result
             // is only the summed losses.
-            int num = totalBets;
-            if (moneyPerDrawList.Count < num)
+            int betsToCount = totalBets;
+            if (moneyPerDrawList.Count < betsToCount)
             {
-                num = moneyPerDrawList.Count;
+                betsToCount = moneyPerDrawList.Count;
             }
-            double num2 = 0.0;
-            for (int i = 0; i < num; i++)
+            double income = 0.0;
+            for (int i = 0; i < betsToCount; i++)
             {
                 if (i == totalBets - 1 && hasWon)
                 {
-                    num2 += moneyPerDrawList[i] * 7.0;
+                    income += moneyPerDrawList[i] * 7.0;
                     break;
                 }
-                num2 -= moneyPerDrawList[i];
+                income -= moneyPerDrawList[i];
             }
-            return num2;
+            return income;
         }
     }
 }

@@ -113,11 +113,11 @@ namespace KinoStats.Helpers
                 extraResults.content.Reverse();
 
                 // Add the extra draws that are not already in the daily results
-                List<Content> filteredDailyResults = extraResults.content.Where(p => !results.content.Any(x => x.drawTime == p.drawTime)).ToList();
+                List<Content> newExtraDraws = extraResults.content.Where(p => !results.content.Any(x => x.drawTime == p.drawTime)).ToList();
 
                 // Draws already in the daily list are skipped by drawTime, so a full day comes to
                 // 180 + 12 = 192 entries.
-                results.content.AddRange(filteredDailyResults);
+                results.content.AddRange(newExtraDraws);
 
                 contents = JsonConvert.SerializeObject(results);
 

@@ -136,7 +136,6 @@ namespace AndroidX.Core.Text
     public static class HtmlCompat
     {
         public const int FromHtmlModeLegacy = 0;
-        public const int FROM_HTML_MODE_LEGACY = 0;
 
         // The text of the HTML, as Html.fromHtml gives it: whitespace collapsed, tags gone,
         // <br> a new line, paragraphs and headings set apart by a blank line, entities decoded.
