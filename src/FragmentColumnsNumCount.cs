@@ -19,7 +19,6 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
-using Android.Opengl;
 
 namespace KinoStats
 {

@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Content;
-using Android.Database.Sqlite;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
@@ -10,7 +9,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using Xamarin.Essentials;
-using static Android.Provider.MediaStore;
 
 namespace KinoStats.Helpers
 {

@@ -146,8 +146,6 @@ namespace Android.App
         public virtual void OnCreate() { }
     }
 
-    public abstract class ActionBar : Java.Lang.Object { }
-
     public class Activity : ContextWrapper
     {
         Android.Views.View content;
@@ -286,7 +284,6 @@ namespace Android.Net
 namespace Android.Provider
 {
     public static class Settings { public const string ActionWifiSettings = "android.settings.WIFI_SETTINGS"; }
-    public static class MediaStore { }
 }
 
 namespace Android.Util
@@ -302,12 +299,6 @@ namespace Android.Util
         public AndroidRuntimeException(string message) : base(message) { }
     }
 }
-
-namespace Android.Database.Sqlite { internal static class Namespace { } }
-namespace Android.Locations { internal static class Namespace { } }
-namespace Android.Speech { internal static class Namespace { } }
-namespace Android.Opengl { internal static class Namespace { } }
-namespace Android.Webkit { internal static class Namespace { } }
 
 namespace AndroidX.Core.App { public static class ActivityCompat { } }
 namespace AndroidX.Core.Content { public static class ContextCompat { } }

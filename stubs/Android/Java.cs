@@ -1,4 +1,4 @@
-// Stand-in for the Java bridge of Xamarin.Android (Java.Lang, Java.Util, Java.Interop, Android.Runtime),
+// Stand-in for the Java bridge of Xamarin.Android (Java.Lang, Android.Runtime),
 // on the stand-in Android host: plain .NET objects, no Java VM behind them.
 using System;
 
@@ -66,9 +66,6 @@ namespace Java.Lang
         public IllegalStateException(string message) : base(message) { }
     }
 }
-
-namespace Java.Util { internal static class Namespace { } }
-namespace Java.Interop { internal static class Namespace { } }
 
 namespace Android.Runtime
 {

@@ -1,5 +1,5 @@
 // Stand-in for Google's Material components (Google.Android.Material: TabLayout, NavigationView,
-// Snackbar, BottomSheet), on the stand-in Android host: tabs select and tell their listeners, the
+// Snackbar), on the stand-in Android host: tabs select and tell their listeners, the
 // navigation view shows its menu resource, a snackbar shows in Screen.Snackbars (one at a time).
 using System;
 using System.Collections.Generic;
@@ -162,5 +162,3 @@ namespace Google.Android.Material.Snackbar
         internal static void Reset() => showing = null;
     }
 }
-
-namespace Google.Android.Material.BottomSheet { internal static class Namespace { } }
