@@ -3,7 +3,7 @@ using AndroidX.Fragment.App;
 namespace KinoStats
 {
     /// <summary>
-    /// Pages of the columns section; the column statistics tab has no page of its own yet, so it
+    /// Pages of the columns section; the column statistics tab has no page of its own, so it
     /// shows an empty page.
     /// </summary>
     public class PagerAdapterColumns : FragmentPagerAdapter

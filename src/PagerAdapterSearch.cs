@@ -4,7 +4,7 @@ namespace KinoStats
 {
     /// <summary>
     /// Pages of the search section; the draw search and per-frequency tabs have no page of their
-    /// own yet, so they show an empty page.
+    /// own, so they show an empty page.
     /// </summary>
     public class PagerAdapterSearch : FragmentPagerAdapter
     {
